@@ -1,0 +1,5 @@
+/// <summary>
+/// A plain class, not a MonoBehaviour, so it cannot be attached to a GameObject.
+/// </summary>
+public class GameOverManager {
+}

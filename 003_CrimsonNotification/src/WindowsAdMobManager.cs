@@ -1,0 +1,7 @@
+using UnityEngine;
+using WPSDKPlugin;
+
+public class WindowsAdMobManager:MonoBehaviour
+{
+
+}
