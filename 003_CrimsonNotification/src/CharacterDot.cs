@@ -108,6 +108,11 @@ public class CharacterDot : SingletonPerScene<CharacterDot>
         InputManager.OnTouchPositionChanged -= this.OnTouchPositionChanged;
     }
 
+    public static Vector3 GetPosition()
+    {
+        return Instance.transform.position;
+    }
+
     public void Spawn()
     {
         Vector2 dotPosition = GameObject.FindGameObjectWithTag("DotPlaceholder").transform.parent.GetComponent<Rigidbody2D>().position;

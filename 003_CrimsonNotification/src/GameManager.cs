@@ -1,21 +1,11 @@
 using UnityEngine;
-using WellFired.Shared;
 using System;
-using Interstitial;
 using System.Collections;
-using ShopTiles;
-using ShopTilesMap;
-using PowerUpItem;
 using System.Text;
-using WellFired;
-using EazyTools.SoundManager;
 using System.Collections.Generic;
-using Hack;
 using System.Linq;
-using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using Fyber2.Platform.Util.Unity;
 
 /// <summary>
 /// Game manager.

@@ -1,4 +1,3 @@
-using BelvoTec.Functions;
 using UnityEngine;
 
 public class IAPDummyAdapter : MonoBehaviour, IStoresMethod

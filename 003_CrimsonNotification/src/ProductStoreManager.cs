@@ -38,7 +38,7 @@ public class ProductStoreManager : MonoBehaviour {
 		}
 
 
-		gameObject.AddComponent<IAPAndroidPluginAdapter>();
+		gameObject.AddComponent<IAPDummyAdapter>();
 	}
 
 	void Start()

@@ -50,8 +50,8 @@ public class RankingCloudAdapter : SingletonPerScene<RankingCloudAdapter> {
 		base.Awake ();
 		GooglePlayConnection connection = SA_Singleton<GooglePlayConnection>.Instance;
 
-        p_rankingInstance = gameObject.AddComponent<GooglePlay>();
-        p_saveGameInstance = gameObject.AddComponent<GoogleSaveGame>();
+        p_rankingInstance = gameObject.AddComponent<IOSGameCenter>();
+        p_saveGameInstance = gameObject.AddComponent<IOSSaveGame>();
 	}
 
 	/// <summary>

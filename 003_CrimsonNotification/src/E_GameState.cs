@@ -1,0 +1,15 @@
+public enum E_GameState
+{
+    BeforeGameplay,
+    Gameplay,
+    Pause,
+    IntersistialTime,
+    HasLost,
+    BeforeGameOver,
+    GameOver,
+    Resurrect,
+    Eula,
+    About,
+    RateMe,
+    LikeMe
+}

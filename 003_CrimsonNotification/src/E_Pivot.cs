@@ -1,0 +1,6 @@
+public enum E_Pivot
+{
+    Center,
+    LeftCenter,
+    RightCenter
+}

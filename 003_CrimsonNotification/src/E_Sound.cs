@@ -1,0 +1,8 @@
+public enum E_Sound
+{
+    Touch,
+    GameOver,
+    ScoreCount,
+    PersonalBest,
+    LevelUnlocked
+}

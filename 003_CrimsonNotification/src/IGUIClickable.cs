@@ -1,0 +1,7 @@
+public interface IGUIClickable
+{
+    void OnClickBegan();
+    void OnClickEnded();
+    void OnClickCanceled();
+    void OnClickResumed();
+}

@@ -1,0 +1,6 @@
+public interface IProductEvents
+{
+	void OnProductUpdated(ProductInfo prodInfo, E_UpdateReason reason);
+	void OnPurchaseFailed(ProductInfo prodInfo, E_FailReason reason);
+	void OnLeveledMaxLevelAchieved();
+}

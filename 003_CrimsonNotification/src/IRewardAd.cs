@@ -1,0 +1,6 @@
+public interface IRewardAd
+{
+    bool IsReady { get; }
+    void InitializeAndRequest();
+    void ShowRewardAd();
+}

@@ -1,0 +1,5 @@
+public enum RCLeaderboard
+{
+    BEST,
+    TOTAL
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>The scenes the game loads by name, each built in code by its own builder.</summary>
+    public static class Scenes
+    {
+        public static readonly List<string> Names = new List<string>();
+
+        public static void RegisterAll()
+        {
+            Names.Clear();
+        }
+
+        static void Register(string name, System.Action builder)
+        {
+            Names.Add(name);
+            Engine.RegisterScene(name, builder);
+        }
+    }
+}

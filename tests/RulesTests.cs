@@ -1,0 +1,84 @@
+using System.Linq;
+using CrimsonNotification.Internal;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Rules that the jobs rest on and that need no scene.</summary>
+    public class RulesTests : TestEngine
+    {
+        [Fact]
+        public void AntiHackIntIsKeptInPlayerPrefsAndAHandEditReadsAsZero()
+        {
+            var saved = new AntiHackInt("__HighscoresPlay") { p_value = 1234 };
+            saved.SaveToPrefs();
+            PlayerPrefs.Save();
+            PlayerPrefs.DeleteAll();
+            Engine.Reset();
+
+            var loaded = new AntiHackInt("__HighscoresPlay");
+            loaded.LoadFromPrefs();
+            Assert.Equal(1234, loaded.p_value);
+
+            PlayerPrefs.SetString("__HighscoresPlay", "9999");
+            loaded.LoadFromPrefs();
+            Assert.Equal(0, loaded.p_value);
+        }
+
+        const string NotificationJson = @"{
+            ""n1"": { ""title"": ""T1"", ""message"": ""Best [score]"" },
+            ""n1_FR"": { ""title"": ""T1 fr"", ""message"": ""Meilleur"" },
+            ""n2"": { ""title"": ""T2"", ""message"": ""M2"", ""sound_off"": ""true"" },
+            ""scheduled"": { ""unique_key"": ""promo"", ""timestamp"": ""1700000000"", ""appid_android"": ""com.example.game"",
+                ""title_android"": ""New game"", ""message_android"": ""Try it"", ""appid_ios"": ""123"" }
+        }";
+
+        [Fact]
+        public void ExternalDataParserTakesTheCountryEntryFirstAndDropsBadPairs()
+        {
+            var game = new GameObject("notifications").AddComponent<LocalNotificationFTL2>();
+            var parser = new ExternalDataParser("fr", NotificationJson, "n1-1;n2-0.5;n3-2;n2-x;broken", game);
+
+            var list = parser.GetNotificationList();
+            Assert.Equal(2, list.Count);
+            Assert.Equal(("T1 fr", "Meilleur", 86400, true), (list[0].title, list[0].message, list[0].time, list[0].useSound));
+            Assert.Equal(("T2", 43200, false), (list[1].title, list[1].time, list[1].useSound));
+
+            var scheduled = parser.GetScheduledNotification();
+            Assert.Equal(("promo", 1700000000, "com.example.game", "New game", "Try it"),
+                (scheduled.uniqueKey, scheduled.timestamp, scheduled.appId, scheduled.title, scheduled.message));
+        }
+
+        [Fact]
+        public void ConflictResolverKeepsTheHigherValueOfEachKeyAndRejectsAnUncheckedSide()
+        {
+            var manager = new GameObject("managers").AddComponent<SaveLoadManager>();
+            string a = @"{""__CORRECTNESS"":""123"",""Hit" + "Segment1" + @""":""4"",""SpawnedSegment1"":""10"",""__is_unlockedSegment2"":""1""}";
+            string b = @"{""__CORRECTNESS"":""123"",""HitSegment1"":""7"",""SpawnedSegment1"":""3""}";
+
+            var merged = JSON.Parse(manager.ConflictResolver(a, b));
+            Assert.Equal(7, merged["HitSegment1"].AsInt);
+            Assert.Equal(10, merged["SpawnedSegment1"].AsInt);
+            Assert.Equal(1, merged["__is_unlockedSegment2"].AsInt);
+
+            Assert.Equal(7, JSON.Parse(manager.ConflictResolver(@"{""HitSegment1"":""99""}", b))["HitSegment1"].AsInt);
+            Assert.Equal(4, JSON.Parse(manager.ConflictResolver(a, @"{""HitSegment1"":""99""}"))["HitSegment1"].AsInt);
+        }
+
+        [Fact]
+        public void HttpRankingInterpolatesRanksAndClampsThem()
+        {
+            var ranking = new HttpRanking();
+            ranking.UpdateState(@"{""TotalDistance"":{""total_l"":1000,""totalrank_l"":10,""total_h"":2000,""totalrank_h"":20},
+                ""Ranking"":{""points_l"":100,""rank_l"":50,""points_h"":300,""rank_h"":10}}");
+
+            Assert.Equal(16, ranking.GetDistanceRank(1500));
+            Assert.Equal(11, ranking.GetDistanceRank(0));
+            Assert.Equal(21, ranking.GetDistanceRank(5000));
+            Assert.Equal(31, ranking.GetRankingRank(200));
+            Assert.Equal(11, ranking.GetRankingRank(1000));
+        }
+    }
+}
