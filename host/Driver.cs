@@ -19,6 +19,7 @@ namespace Host
         /// <summary>A fresh player: no objects, PlayerPrefs read again from dataPath, the project's layers named.</summary>
         public void Start(string scene, string dataPath)
         {
+            Statics.Restore();
             Engine.Reset();
             Application.persistentDataPath = dataPath;
             Directory.CreateDirectory(dataPath);

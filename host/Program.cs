@@ -11,7 +11,8 @@ namespace Host
             string scene = args.Length > 0 ? args[0] : "GameScene";
             string data = Environment.GetEnvironmentVariable("GAME_DATA") ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-data");
             var driver = new Driver();
-            if (!UnityEngine.Engine.HasScene(scene) && !Scenes.Names.Contains(scene))
+            Scenes.RegisterAll();
+            if (!Scenes.Names.Contains(scene))
             {
                 Console.Error.WriteLine("no scene " + scene + "; the scenes: " + string.Join(", ", Scenes.Names));
                 return 2;

@@ -11,6 +11,8 @@ namespace Host
         public static void RegisterAll()
         {
             Names.Clear();
+            Register("GameScene", GameScene.Build);
+            Register("Eula", EulaScene.Build);
         }
 
         static void Register(string name, System.Action builder)

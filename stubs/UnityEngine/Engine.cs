@@ -41,7 +41,7 @@ namespace UnityEngine
             Objects.Clear(); Invokes.Clear(); s_coroutines.Clear(); s_toDestroy.Clear(); s_pendingLoads.Clear(); s_awakeQueue.Clear();
             LoadedScenes.Clear(); CurrentScene = ""; QuitRequested = false; FrameCount = 0; s_fixedTime = 0; s_loading = 0;
             LateFrame = null;
-            Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); Physics2D.Reset(); PlayerPrefs.Reload(); GUI.Reset();
+            Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); Debug.Lines.Clear(); Application.OpenedUrls.Clear(); Physics2D.Reset(); PlayerPrefs.Reload(); GUI.Reset();
             ResetHooks?.Invoke();
         }
         /// <summary>Stand-ins outside the engine reset their own state here.</summary>
@@ -80,11 +80,10 @@ namespace UnityEngine
             LoadedScenes.Remove(name);
         }
 
-        /// <summary>Takes a GameObject built by a scene builder out of the scene: a prefab, for Instantiate only.</summary>
+        /// <summary>Makes a root GameObject a prefab: never active in the scene, for Instantiate only.</summary>
         public static T Prefab<T>(T obj) where T : Object
         {
-            GameObject g = obj as GameObject ?? (obj as Component).gameObject;
-            foreach (var t in g.transform.SelfAndDescendants()) Objects.Remove(t.gameObject);
+            (obj as GameObject ?? (obj as Component).gameObject).m_prefab = true;
             return obj;
         }
 
@@ -255,7 +254,7 @@ namespace UnityEngine
                 {
                     // As Unity: the serialised fields of the game's classes; every field of the engine's own.
                     bool serialised = f.IsPublic || f.IsDefined(typeof(SerializeField)) || engineType;
-                    if (!serialised || f.IsNotSerialized || f.IsInitOnly) continue;
+                    if (!serialised || f.Attributes.HasFlag(FieldAttributes.NotSerialized) || f.IsInitOnly) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
         }
@@ -277,7 +276,7 @@ namespace UnityEngine
                     return nl;
             }
             var type = v.GetType();
-            if (type.IsValueType || typeof(Delegate).IsAssignableFrom(type) || !type.IsSerializable) return v;
+            if (type.IsValueType || typeof(Delegate).IsAssignableFrom(type) || !type.Attributes.HasFlag(TypeAttributes.Serializable)) return v;
             var copy = Activator.CreateInstance(type, true);
             CopyFields(v, copy, map);
             return copy;
@@ -448,11 +447,15 @@ namespace UnityEngine
                 s_toDestroy.Remove(d);
                 DestroyNow(d.obj);
             }
-            foreach (var op in s_pendingLoads.Where(o => o.allowSceneActivation).ToList())
+            // A scene whose objects ask for another scene as they wake gets it in the same frame.
+            AsyncLoadFirst:
+            var op = s_pendingLoads.FirstOrDefault(o => o.allowSceneActivation);
+            if (op != null)
             {
                 s_pendingLoads.Remove(op);
                 LoadSceneNow(op.m_scene, op.m_additive);
                 op.m_done = true;
+                goto AsyncLoadFirst;
             }
         }
 

@@ -55,7 +55,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true;
-        internal bool m_dontDestroy;
+        internal bool m_dontDestroy, m_prefab;
         internal string m_scene;
         public string tag = "Untagged";
         public int layer;
@@ -75,7 +75,7 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public Transform transform => (Transform)m_components[0];
         public bool activeSelf => m_activeSelf;
-        public bool activeInHierarchy => !m_destroyed && m_activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !m_destroyed && m_activeSelf && (transform.parent == null ? !m_prefab : transform.parent.gameObject.activeInHierarchy);
         internal string SceneName => transform.root.gameObject.m_scene;
 
         public void SetActive(bool value)
@@ -120,6 +120,9 @@ namespace UnityEngine
                 Debug.LogError("BroadcastMessage " + method + " has no receiver!");
         }
 
+        public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
+        public void BroadcastMessage(string method, SendMessageOptions options) => BroadcastMessage(method, null, options);
+
         public static GameObject Find(string name) => Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
@@ -153,6 +156,7 @@ namespace UnityEngine
         public bool CompareTag(string t) => m_gameObject.tag == t;
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.SendMessage(method, value, options);
         public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.BroadcastMessage(method, value, options);
+        public void SendMessage(string method, SendMessageOptions options) => m_gameObject.SendMessage(method, null, options);
     }
 
     public class Behaviour : Component

@@ -163,7 +163,7 @@ namespace UnityEngine
 
         static void Send(Collider2D self, Collider2D other, string message)
         {
-            if (self.m_destroyed || other.m_destroyed || !self.gameObject.activeInHierarchy) return;
+            if (self.m_destroyed || other.m_destroyed || !self.enabled || !other.enabled || !self.gameObject.activeInHierarchy) return;
             Engine.SendMessage(self.gameObject, message, other);
             var body = self.attachedRigidbody;
             if (body != null && body.gameObject != self.gameObject) Engine.SendMessage(body.gameObject, message, other);

@@ -65,7 +65,7 @@ namespace UnityEngine
         /// <summary>The URLs opened, for the host and tests.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); Engine.Broadcast("OnApplicationQuit"); Engine.QuitRequested = true; }
+        public static void Quit() { Debug.Log("Application.Quit"); Engine.Broadcast("OnApplicationQuit"); PlayerPrefs.Save(); Engine.QuitRequested = true; }
         public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
     }
 

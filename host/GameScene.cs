@@ -1,0 +1,290 @@
+using System.Collections.Generic;
+using CrimsonNotification;
+using UnityEngine;
+using static Host.SceneKit;
+
+namespace Host
+{
+    /// <summary>The game's main scene: cameras, managers, the segments, the dot, the background and the pause screen.</summary>
+    static class GameScene
+    {
+        public const float SegmentHeight = 10f;
+
+        public static void Build()
+        {
+            // Made first, so that its Awake sets the debug flags before the objects it drives wake.
+            var debug = Add<DebugMode>(Obj("DEBUG"));
+
+            var rig = Obj("CameraRig");
+            var mainCam = Cam("Main Camera", "MainCamera", rig.transform);
+            Add<Animation>(mainCam.gameObject);
+            var bgCam = Cam("BG Camera", "BGCamera", null, 100f);
+            var scoreCam = Cam("Score Camera", "ScoreCamera", null, 200f);
+
+            var analyticsPrefab = Engine.Prefab(Obj("GAv4"));
+            Add<GoogleAnalyticsV4>(analyticsPrefab);
+
+            var managers = Obj("Managers", tag: "Managers");
+            Add<SingletonInitializer>(managers, s => s.gaPrefab = analyticsPrefab);
+            Add<GoogleTagManagerPlugin>(managers);
+            var playFab = Add<PlayFabManager>(managers);
+            var game = Add<GameManager>(managers);
+            var input = Add<InputManager>(managers, i =>
+            {
+                i.m_controllerCamera = mainCam;
+                i.m_lowerMoveVPBorder = new Vector2(0.05f, 0.08f);
+                i.m_upperMoveVPBorder = new Vector2(0.95f, 0.8f);
+            });
+            Add<RankingCloudAdapter>(managers, r =>
+            {
+                r.m_ANDROIDLeaderboardCfg = r.m_IOSLeaderboardCfg = new[]
+                {
+                    new LeaderboardCfg { leaderboardEnum = RCLeaderboard.BEST, leaderboardId = "best", leaderboardName = "best" },
+                    new LeaderboardCfg { leaderboardEnum = RCLeaderboard.TOTAL, leaderboardId = "total", leaderboardName = "total" },
+                };
+                r.m_ANDROIDAchievementsCfg = r.m_IOSAchievementsCfg = new AchievementsCfg[0];
+                r.m_hiddenAchievements = new AchivementReveal[0];
+            });
+            var stats = Add<StatsManager>(managers);
+            Add<SaveLoadManager>(managers);
+            var music = Add<AudioSource>(Obj("Music", managers.transform), a => { a.clip = new AudioClip { name = "music" }; a.loop = true; });
+            Add<SoundManager>(managers, s =>
+            {
+                s.m_mainSource = music;
+                s.m_touch = new AudioClip { name = "touch" };
+                s.m_levelUnlocked = new AudioClip { name = "levelUnlocked" };
+                s.m_scoreCount = new AudioClip { name = "scoreCount" };
+                s.m_gameOver = new AudioClip { name = "gameOver" };
+                s.m_personalBest = new AudioClip { name = "personalBest" };
+            });
+            SetField(Add<PowerUpManager>(managers), "powerUpsConfig", new[]
+            {
+                new PowerUpManager.PowerUpConfig { powerUp = PowerUpManager.PowerUp.Fly, duration = 5f },
+                new PowerUpManager.PowerUpConfig { powerUp = PowerUpManager.PowerUp.ObstacleDestroy, duration = 5f },
+                new PowerUpManager.PowerUpConfig { powerUp = PowerUpManager.PowerUp.SlowMotion, duration = 5f },
+            });
+            var rateMe = Add<RateMeLikeMe>(managers, r => r.m_minimumScores = 30);
+            Add<AdAdapter>(managers);
+            Add<NetworkChecker>(managers);
+            Add<FacebookTwitterManager>(managers);
+            Add<LocalNotificationFTL2>(managers);
+            Add<LocalNotificationAdapter>(managers);
+            Add<ProductManager>(managers, p =>
+            {
+                p.m_consumable = new ProductModel.Item[0];
+                p.m_nonConsumable = new[] { new ProductModel.Item { id = 0, name = "Remove Ads", description = "No more ads" } };
+                p.m_leveled = new ProductModel.ItemLeveled[0];
+            });
+            Add<ProductStoreManager>(managers, s =>
+            {
+                s.m_storeItems = new[] { new StoreItem { name = "Remove Ads", storeId = "removeads", amount = 1 } };
+                s.m_storeCoins = new StoreItem[0];
+            });
+            Add<IAPManager>(managers);
+            SetField(playFab, "Key", "GamesInfo");
+
+            var tiles = BuildTiles(mainCam);
+            game.m_tilesManager = tiles;
+            SetField(game, "playFabManager", playFab);
+
+            var dot = BuildDot(mainCam);
+            stats.m_scoreReferenceTarget = dot.transform.Find("ScoreReference");
+            stats.m_markersPlaceholder = Obj("Markers").transform;
+            stats.m_markerPrefab = Marker("Marker");
+            stats.m_markerHighscorePrefab = Marker("MarkerHighscore");
+
+            BuildBackground(bgCam);
+
+            var score = Obj("Score", scoreCam.transform, 0, 5.5f, 10);
+            Text(score, "0");
+            Add<ScoreLabel>(score);
+            Add<ScorePositioner>(score);
+
+            var pause = Obj("PauseScreen", mainCam.transform, 0, 0, 5);
+            Add<PauseScreen>(pause);
+            Text(Obj("PausedLabel", pause.transform, 0, 3.5f), "PAUSED");
+
+            debug.m_characterReference = dot;
+            debug.m_tilesReference = tiles;
+            debug.m_rateMeReference = rateMe;
+            debug.playFabManager = playFab;
+        }
+
+        static void SetField(object target, string name, object value) =>
+            target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+
+        static Transform Marker(string name)
+        {
+            var marker = Engine.Prefab(Obj(name));
+            Text(marker, "");
+            Add<GUIAdjuster>(marker, a => { a.m_Xviewport = 0.08f; a.m_adjustY = false; a.m_pivot = E_Pivot.LeftCenter; });
+            Add<DistanceMarker>(marker);
+            var label = Obj("Line", marker.transform);
+            Quad(label);
+            Add<GUIMeshAdjuster>(label, a => a.m_Xviewport = 0.5f);
+            return marker.transform;
+        }
+
+        static TilesManager BuildTiles(Camera mainCam)
+        {
+            var root = Obj("Tiles", tag: "Tiles");
+            var manager = Add<TilesManager>(root);
+            manager.m_sceneFader = Add<SceneFader>(root);
+            manager.m_activeTileHolder = Obj("ActiveTiles", root.transform).transform;
+            manager.m_nonActiveTileHolder = Obj("NonActiveTiles", root.transform).transform;
+            manager.m_cameraGameplay = mainCam;
+            manager.m_speed = 3f;
+            manager.m_openingTilesId = new[] { E_TileId.Segment0 };
+            manager.m_lastestTilesProb = new[] { 0.4f };
+            manager.m_gameplayTilesId = new List<E_TileId>();
+            manager.m_allTiles = new[]
+            {
+                new TileMap { m_tile = Segment0(), m_scoreToUnlock = 0 },
+                new TileMap { m_tile = Segment1(), m_scoreToUnlock = 0 },
+                new TileMap { m_tile = Segment2(), m_scoreToUnlock = 0 },
+                new TileMap { m_tile = Segment3(E_TileId.Segment3, 1f), m_scoreToUnlock = 0 },
+                new TileMap { m_tile = Segment4(), m_scoreToUnlock = 150 },
+                new TileMap { m_tile = Segment5(), m_scoreToUnlock = 400 },
+            };
+            manager.m_customMirroredTiles = new[] { Segment3(E_TileId.Segment3_mirror, -1f) };
+            return manager;
+        }
+
+        /// <summary>A segment: the line (PositiveCollider) up its middle, the edges (Obstacles) on both sides.</summary>
+        static Tile Segment(E_TileId id)
+        {
+            var g = Engine.Prefab(Obj(id.ToString()));
+            var tile = Add<Tile>(g, t => { t.m_id = id; t.m_bounds = new Bounds(Vector3.zero, new Vector3(7.44f, SegmentHeight, 0)); });
+            Add<Rigidbody2D>(g);
+            var line = Obj("Line", g.transform, 0, 0, 0.1f, layer: LayerMask.NameToLayer("PositiveCollider"));
+            Box(line, 1.4f, SegmentHeight);
+            Quad(line, "Custom/SolidFadeClip");
+            foreach (var side in new[] { -1f, 1f })
+            {
+                var edge = Obj(side < 0 ? "EdgeLeft" : "EdgeRight", g.transform, side * 2.6f, 0, 0, layer: LayerMask.NameToLayer("Obstacles"));
+                Box(edge, 3.8f, SegmentHeight);
+            }
+            return tile;
+        }
+
+        static GameObject Obstacle(string name, Tile tile, float x, float y, float w, float h, string layer = "Obstacles")
+        {
+            var g = Obj(name, tile.transform, x, y, -0.5f, layer: LayerMask.NameToLayer(layer));
+            Box(g, w, h);
+            Quad(g, "Custom/SolidFadeClip");
+            return g;
+        }
+
+        static Tile Segment0()
+        {
+            var tile = Segment(E_TileId.Segment0);
+            Obj("DotPlaceholder", tile.transform, 0, 1.6f, 0, "DotPlaceholder");
+            Add<Animation>(Obj("Intro", tile.transform));
+            return tile;
+        }
+
+        static Tile Segment1()
+        {
+            var tile = Segment(E_TileId.Segment1);
+            var mover = Obstacle("Mover", tile, -1.8f, 1f, 1.2f, 0.4f, "MovingObstacle");
+            Add<Rigidbody2D>(mover);
+            Add<ObstacleMove>(mover, m => { m.m_speed = 0.5f; m.m_firstBounds = new Vector2(-1.8f, 1f); m.m_secondBounds = new Vector2(1.8f, 1f); });
+            return tile;
+        }
+
+        static Tile Segment2()
+        {
+            var tile = Segment(E_TileId.Segment2);
+            var bar = Obstacle("Rotator", tile, 1.2f, -1f, 3.6f, 0.3f);
+            Add<Rigidbody2D>(bar);
+            Add<ObstacleRotator>(bar, r => { r.m_speed = 90f; r.m_direction = E_Direction.Right; });
+            return tile;
+        }
+
+        static Tile Segment3(E_TileId id, float side)
+        {
+            var tile = Segment(id);
+            var group = Obj("Pulse", tile.transform, 0.9f * side, 0, -0.5f, layer: LayerMask.NameToLayer("Obstacles"));
+            Add<Rigidbody2D>(group);
+            var mesh = Obj("Mesh", group.transform);
+            Quad(mesh);
+            var collider = Obstacle("Collider", tile, 0, 0, 1f, 1f);
+            collider.transform.SetParent(group.transform, false);
+            Add<ObstacleScale>(group, s => { s.m_speed = 0.6f; s.m_sourceScale = 0.2f; s.m_destScale = 1.2f; s.m_groups = new[] { collider.transform }; s.m_meshTr = mesh.transform; });
+            var simple = Obstacle("PulseSimple", tile, -0.9f * side, 3f, 1f, 1f);
+            Add<ObstacleScaleSimple>(simple, s => { s.m_speed = 0.8f; s.m_sourceScale = 0.2f; s.m_destScale = 1f; s.m_colliderTransform = simple.transform; });
+            return tile;
+        }
+
+        static Tile Segment4()
+        {
+            var tile = Segment(E_TileId.Segment4);
+            var gate = Obstacle("Gate", tile, 0.7f, 0, 1.6f, 0.3f);
+            Add<Rigidbody2D>(gate);
+            Add<ObstacleRotatorPingPong>(gate, p => { p.m_speed = 0.4f; p.m_sourceAngle = 0f; p.m_destAngle = 90f; });
+            return tile;
+        }
+
+        static Tile Segment5()
+        {
+            var tile = Segment(E_TileId.Segment5);
+            var cross = Obj("Cross", tile.transform, 0, 0, -0.5f);
+            Add<Segment15TileRotator>(cross, r => { r.m_speed = 45f; r.m_direction = E_Direction.Left; });
+            foreach (var angle in new[] { 0f, 90f })
+            {
+                var arm = Obstacle("Arm" + angle, tile, 0, 0, 3f, 0.3f);
+                arm.transform.SetParent(cross.transform, false);
+                arm.transform.localRotation = Quaternion.Euler(0, 0, angle);
+                arm.transform.localPosition = new Vector3(1.9f, 0, 0);
+            }
+            return tile;
+        }
+
+        static CharacterDot BuildDot(Camera mainCam)
+        {
+            var g = Obj("CharacterDot", null, 0, 0, 0);
+            var body = Add<CircleCollider2D>(g, c => { c.radius = 0.15f; c.isTrigger = true; });
+            Add<Rigidbody2D>(g);
+            Obj("ScoreReference", g.transform);
+            var click = Obj("ClickArea", g.transform);
+            var clickCollider = Add<CircleCollider2D>(click, c => { c.radius = 0.9f; c.isTrigger = true; });
+            var moving = Add<ParticleSystem>(Obj("MovingParticles", g.transform));
+            var exploding = Add<ParticleSystem>(Obj("ExplodingParticles", g.transform));
+            var dotTween = Obj("DotTween", g.transform);
+            Quad(dotTween);
+            Add<TweenShowDot>(dotTween);
+            var circleTween = Obj("CircleTween", g.transform);
+            Quad(circleTween);
+            Add<TweenShowCircle>(circleTween);
+            return Add<CharacterDot>(g, d =>
+            {
+                d.m_clickAreaCollider = clickCollider;
+                d.m_movingParticles = moving;
+                d.m_explodingParticles = exploding;
+                d.m_tweenObject = new[] { dotTween.transform, circleTween.transform };
+            });
+        }
+
+        static void BuildBackground(Camera bgCam)
+        {
+            var g = Obj("Background", bgCam.transform, 0, 0, 10);
+            g.transform.localScale = new Vector3(8f, 14f, 1f);
+            var material = Blank("Custom/Background");
+            material.SetColor("_ColorUp", new Color(0.24f, 0.59f, 0.83f));
+            material.SetColor("_ColorDown", new Color(0.67f, 0.81f, 0.95f));
+            Add<MeshRenderer>(g, r => r.sharedMaterial = material);
+            var left = Quad(Obj("StrokeLeft", g.transform, -0.5f, 0));
+            var right = Quad(Obj("StrokeRight", g.transform, 0.5f, 0));
+            Add<Background>(g, b =>
+            {
+                b.m_bgCamera = bgCam;
+                b.m_gameOverMaterial = Blank("Custom/BackgroundGameOver");
+                b.m_whiteBgMaterial = Blank("Custom/BackgroundWhite");
+                b.m_strokeEdgeLeft = left;
+                b.m_strokeEdgeRight = right;
+                b.m_setOne = new[] { new Color(0.24f, 0.59f, 0.83f), new Color(0.9f, 0.25f, 0.45f), new Color(0.55f, 0.73f, 0f) };
+                b.m_setTwo = new[] { new Color(0.67f, 0.81f, 0.95f), new Color(0.96f, 0.47f, 0.65f), new Color(0.73f, 0.86f, 0.45f) };
+            });
+        }
+    }
+}

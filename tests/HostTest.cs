@@ -1,0 +1,53 @@
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+
+namespace Tests
+{
+    /// <summary>Runs the game through the host's own driver and scene builders.</summary>
+    public abstract class HostTest : TestEngine
+    {
+        protected readonly StringWriter m_output = new StringWriter();
+        protected readonly Driver m_driver;
+
+        protected HostTest() { m_driver = new Driver(m_output); }
+
+        protected void Start(string scene = "GameScene") => m_driver.Start(scene, m_dataPath);
+
+        /// <summary>A new start of the program on the same PlayerPrefs.</summary>
+        protected void Restart(string scene = "GameScene")
+        {
+            PlayerPrefs.Save();
+            Start(scene);
+        }
+
+        /// <summary>Starts GameScene and accepts the EULA of a first start.</summary>
+        protected void StartPlaying()
+        {
+            Start();
+            m_driver.Wait(0.2f);
+            if (GameObject.Find("Accept") != null) m_driver.Tap("Accept");
+            m_driver.Wait(1f);
+        }
+
+        protected static Vector3 DotOnScreen() => Camera.main.WorldToScreenPoint(CharacterDot.Instance.transform.position);
+
+        /// <summary>Touches the dot and holds it.</summary>
+        protected void PressDot()
+        {
+            Vector3 p = DotOnScreen();
+            m_driver.Press(p.x, p.y);
+        }
+
+        /// <summary>Drags the held dot by the given screen pixels, in small steps.</summary>
+        protected void DragBy(float dx, float dy, int steps = 10)
+        {
+            Vector3 p = Input.mousePosition;
+            for (int i = 1; i <= steps; i++) m_driver.Drag(p.x + dx * i / steps, p.y + dy * i / steps);
+        }
+
+        protected static bool Logged(string text) => Debug.Lines.Any(l => l.Contains(text));
+        protected static E_GameState State => GameManager.Instance.GameState;
+    }
+}
