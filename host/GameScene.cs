@@ -110,9 +110,6 @@ namespace Host
             debug.playFabManager = playFab;
         }
 
-        static void SetField(object target, string name, object value) =>
-            target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-
         static Transform Marker(string name)
         {
             var marker = Engine.Prefab(Obj(name));
@@ -180,6 +177,12 @@ namespace Host
             var tile = Segment(E_TileId.Segment0);
             Obj("DotPlaceholder", tile.transform, 0, 1.6f, 0, "DotPlaceholder");
             Add<Animation>(Obj("Intro", tile.transform));
+            var shelter = Obj("Shelter", tile.transform, 0, 1.6f, -0.2f);
+            Quad(shelter, "Custom/PinkShelter").sharedMaterial.SetFloat("_MaxY", 1f);
+            Add<InitialPinkShelterAnim>(shelter);
+            var circle = Obj("StartCircle", tile.transform, 0, 1.6f, -0.3f);
+            Quad(circle);
+            Add<TweenShowCircle>(circle, c => c.deactivate = false);
             return tile;
         }
 

@@ -27,6 +27,12 @@ namespace Host
             return cam;
         }
 
+        /// <summary>Sets a serialised private field, as the scene file would.</summary>
+        public static void SetField(object target, string name, object value) =>
+            target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+
+        public static SpriteRenderer Sprite(GameObject g, string material = "Sprite") => Add<SpriteRenderer>(g, r => r.sharedMaterial = Blank(material));
+
         /// <summary>A blank placeholder for missing art.</summary>
         public static Material Blank(string name) => new Material(Shader.Find(name)) { name = name };
 

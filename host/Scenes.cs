@@ -13,6 +13,7 @@ namespace Host
             Names.Clear();
             Register("GameScene", GameScene.Build);
             Register("Eula", EulaScene.Build);
+            Register("GameOverRank", GameOverRankScene.Build);
         }
 
         static void Register(string name, System.Action builder)
