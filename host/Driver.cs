@@ -26,6 +26,9 @@ namespace Host
             LayerMask.DefineLayer(8, "PositiveCollider");
             LayerMask.DefineLayer(9, "Obstacles");
             LayerMask.DefineLayer(10, "MovingObstacle");
+            // The dot's touch area takes touches only: it meets nothing in the physics.
+            LayerMask.DefineLayer(11, "TouchArea");
+            for (int layer = 0; layer < 32; layer++) Physics2D.IgnoreLayerCollision(11, layer);
             Scenes.RegisterAll();
             UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
             Engine.Step();

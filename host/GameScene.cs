@@ -249,7 +249,7 @@ namespace Host
             var body = Add<CircleCollider2D>(g, c => { c.radius = 0.15f; c.isTrigger = true; });
             Add<Rigidbody2D>(g);
             Obj("ScoreReference", g.transform);
-            var click = Obj("ClickArea", g.transform);
+            var click = Obj("ClickArea", g.transform, layer: LayerMask.NameToLayer("TouchArea"));
             var clickCollider = Add<CircleCollider2D>(click, c => { c.radius = 0.9f; c.isTrigger = true; });
             var moving = Add<ParticleSystem>(Obj("MovingParticles", g.transform));
             var exploding = Add<ParticleSystem>(Obj("ExplodingParticles", g.transform));

@@ -14,6 +14,7 @@ namespace Host
             Register("GameScene", GameScene.Build);
             Register("Eula", EulaScene.Build);
             Register("GameOverRank", GameOverRankScene.Build);
+            Register("Continue", ContinueScene.Build);
         }
 
         static void Register(string name, System.Action builder)

@@ -47,6 +47,27 @@ namespace Tests
             for (int i = 1; i <= steps; i++) m_driver.Drag(p.x + dx * i / steps, p.y + dy * i / steps);
         }
 
+        /// <summary>Runs the game with other remote settings: a copy of the game's Resources with these values changed.</summary>
+        protected void UseSettings(params (string key, string value)[] values)
+        {
+            string folder = Path.Combine(m_dataPath, "Resources");
+            foreach (var file in Directory.GetFiles(Resources.Folder, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(folder, Path.GetRelativePath(Resources.Folder, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            string defaults = Path.Combine(folder, "GoogleTagManagerDefaults.json");
+            var json = SimpleJSON.JSON.Parse(File.ReadAllText(defaults));
+            foreach (var (key, value) in values) json[key] = value;
+            File.WriteAllText(defaults, json.ToString());
+            Resources.Folder = folder;
+        }
+
+        /// <summary>Heyzap, or ironSource with an AdMob banner, as AdAdapter picks by SuperSonicHeyzapProb.</summary>
+        protected void UseNetwork(string network, params (string key, string value)[] values) =>
+            UseSettings(values.Append(("SuperSonicHeyzapProb", network == "Heyzap" ? "1" : "0")).ToArray());
+
         protected static bool Logged(string text) => Debug.Lines.Any(l => l.Contains(text));
         protected static E_GameState State => GameManager.Instance.GameState;
     }

@@ -119,6 +119,14 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         static readonly HashSet<(Collider2D, Collider2D)> s_touching = new HashSet<(Collider2D, Collider2D)>();
+        static readonly HashSet<(int, int)> s_ignoredLayers = new HashSet<(int, int)>();
+
+        /// <summary>The layer collision matrix of the project's physics settings, which the host sets.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { s_ignoredLayers.Add((layer1, layer2)); s_ignoredLayers.Add((layer2, layer1)); }
+            else { s_ignoredLayers.Remove((layer1, layer2)); s_ignoredLayers.Remove((layer2, layer1)); }
+        }
 
         internal static IEnumerable<Collider2D> AllColliders() =>
             Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_components.OfType<Collider2D>()).Where(c => c.enabled && !c.m_destroyed);
@@ -133,7 +141,7 @@ namespace UnityEngine
 
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => Raycast(point, Vector2.zero, 0f, layerMask).collider;
 
-        internal static void Reset() => s_touching.Clear();
+        internal static void Reset() { s_touching.Clear(); s_ignoredLayers.Clear(); }
 
         internal static void Simulate()
         {
@@ -143,7 +151,7 @@ namespace UnityEngine
             foreach (var a in bodies)
                 foreach (var b in all)
                 {
-                    if (a == b || a.attachedRigidbody == b.attachedRigidbody) continue;
+                    if (a == b || a.attachedRigidbody == b.attachedRigidbody || s_ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     if (now.Contains(key)) continue;
                     if ((a.Center - b.Center).magnitude > a.Radius(Abs(a.transform.lossyScale)) + b.Radius(Abs(b.transform.lossyScale))) continue;

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ContinueCloseButton : GUIBase 
+{
+    public override void OnClickEnded()
+    {
+        SingletonPerScene<GameManager>.Instance.ContinueClosed();
+    }
+}

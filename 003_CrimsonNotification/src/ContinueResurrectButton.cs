@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ContinueResurrectButton : GUIBase 
+{
+    public override void OnClickEnded()
+    {
+        SingletonPerScene<GameManager>.Instance.ResurrectClicked();
+    }
+}
