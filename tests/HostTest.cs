@@ -22,10 +22,11 @@ namespace Tests
             Start(scene);
         }
 
-        /// <summary>Starts GameScene and accepts the EULA of a first start.</summary>
-        protected void StartPlaying()
+        /// <summary>Starts GameScene and accepts the EULA of a first start; beforeFirstFrame runs once the scene is built.</summary>
+        protected void StartPlaying(System.Action beforeFirstFrame = null)
         {
             Start();
+            beforeFirstFrame?.Invoke();
             m_driver.Wait(0.2f);
             if (GameObject.Find("Accept") != null) m_driver.Tap("Accept");
             m_driver.Wait(1f);

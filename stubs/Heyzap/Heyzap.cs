@@ -46,7 +46,8 @@ namespace Heyzap
 
     public static class HZInterstitialAd
     {
-        public static readonly HZFullScreenAd Ad = new HZFullScreenAd(false);
+        public static HZFullScreenAd Ad { get; private set; } = new HZFullScreenAd(false);
+        static HZInterstitialAd() => Engine.ResetHooks += () => Ad = new HZFullScreenAd(false);
         public static void SetDisplayListener(AdDisplayListener listener) => Ad.SetListener(listener);
         public static void Fetch() => Ad.Fetch();
         public static bool IsAvailable() => Ad.Available;
@@ -55,7 +56,8 @@ namespace Heyzap
 
     public static class HZIncentivizedAd
     {
-        public static readonly HZFullScreenAd Ad = new HZFullScreenAd(true);
+        public static HZFullScreenAd Ad { get; private set; } = new HZFullScreenAd(true);
+        static HZIncentivizedAd() => Engine.ResetHooks += () => Ad = new HZFullScreenAd(true);
         public static void SetDisplayListener(AdDisplayListener listener) => Ad.SetListener(listener);
         public static void Fetch() => Ad.Fetch();
         public static bool IsAvailable() => Ad.Available;

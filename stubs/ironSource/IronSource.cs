@@ -65,7 +65,8 @@ public class IronSourceEvents : MonoBehaviour
 
 public class IronSource
 {
-    public static readonly IronSource Agent = new IronSource();
+    public static IronSource Agent { get; private set; } = new IronSource();
+    static IronSource() => Engine.ResetHooks += () => Agent = new IronSource();
     bool m_interstitialReady, m_videoAvailable;
     /// <summary>For tests alone: the next load fails.</summary>
     public bool FailNextLoad;
