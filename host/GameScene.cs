@@ -100,14 +100,64 @@ namespace Host
             Add<ScoreLabel>(score);
             Add<ScorePositioner>(score);
 
+            // The cross-promotion ads wake before the pause screen's button ad, which asks them for content.
+            var fullScreen = BuildFullScreenAd(mainCam);
+            var customAds = Add<CustomAdsManager>(Obj("CustomAds"));
+            SetField(customAds, "fullScreenCustomAdsManager", fullScreen);
+
             var pause = Obj("PauseScreen", mainCam.transform, 0, 0, 5);
             Add<PauseScreen>(pause);
             Text(Obj("PausedLabel", pause.transform, 0, 3.5f), "PAUSED");
+            SetField(customAds, "buttonCustomAdsManager", BuildPauseButtons(pause.transform, mainCam));
 
             debug.m_characterReference = dot;
             debug.m_tilesReference = tiles;
             debug.m_rateMeReference = rateMe;
             debug.playFabManager = playFab;
+        }
+
+        /// <summary>A button made of a collider and its pressed and released looks.</summary>
+        static T LookButton<T>(string name, Transform parent, float x, float y, string tag, Camera cam, float xViewport, float yViewport) where T : OneClickButton
+        {
+            var holder = Obj(name, parent, x, y, 0, tag);
+            Add<GUIAdjuster>(holder, a => { a.m_camera = cam; a.m_Xviewport = xViewport; a.m_Yviewport = yViewport; });
+            var button = Button<T>(name + "Button", holder.transform, 0, 0);
+            var clicked = Obj("Clicked", button.transform);
+            Sprite(clicked);
+            var released = Obj("Released", button.transform);
+            Sprite(released);
+            button.m_clicked = clicked;
+            button.m_released = released;
+            return button;
+        }
+
+        /// <summary>The pause screen's buttons: remove ads and the cross-promotion button ad.</summary>
+        static ButtonCustomAdsManager BuildPauseButtons(Transform pause, Camera cam)
+        {
+            LookButton<RemoveAdsButton>("RemoveAds", pause, 0, 0, "RemoveAdsButton", cam, 0.88f, 0.62f);
+            var racer = LookButton<RacerAdButton>("RacerAd", pause, 0, 0, "RacerAdButton", cam, 0.88f, 0.52f);
+            var buttonAd = Add<ButtonCustomAdsManager>(racer.transform.parent.gameObject);
+            var icon = Sprite(Obj("Icon", racer.transform.parent), "Custom/ImageTex");
+            var content = Obj("Content", racer.transform.parent);
+            content.SetActive(false);
+            SetField(buttonAd, "icon", icon);
+            SetField(buttonAd, "content", content);
+            SetField(racer, "buttonCustomAdsManager", buttonAd);
+            return buttonAd;
+        }
+
+        /// <summary>The full-screen cross-promotion ad: its image (a button that opens the game) and its close button.</summary>
+        static FullScreenCustomAdsManager BuildFullScreenAd(Camera cam)
+        {
+            var root = Obj("FullScreenAd", cam.transform, 0, 0, 2);
+            var image = Obj("FullScreenImage", root.transform, 0, 0, 0, "Clickable");
+            var sprite = Sprite(image);
+            Add<GUIAdjuster>(image, a => { a.m_camera = cam; a.enabled = false; });
+            Add<OpenCustomAdButton>(image);
+            Button<CloseFullScreenButton>("CloseFullScreen", root.transform, 3f, 5.8f, 0.8f, 0.8f).transform.localPosition += new Vector3(0, 0, -1);
+            var manager = Add<FullScreenCustomAdsManager>(root);
+            SetField(manager, "adsImage", sprite);
+            return manager;
         }
 
         static Transform Marker(string name)

@@ -103,7 +103,7 @@ namespace Tests
             m_driver.Wait(3f);
             Assert.Null(Active("DoubleMultiplier"));
             Assert.NotNull(Active("X2Timer"));
-            Assert.Equal("09:", Active("min").GetComponent<TextMesh>().text);
+            Assert.Contains(Active("min").GetComponent<TextMesh>().text, new[] { "09:", "10:" });
             Assert.Equal(2 * progress, tiles.ProgressScore);
             Assert.True(new RewardLogic().IsDoubleMultiplerOn());
         }

@@ -43,7 +43,6 @@ namespace PlayFab
         public static void GetContentDownloadUrl(GetContentDownloadUrlRequest request, Action<GetContentDownloadUrlResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             string file = Path.Combine(PlayFabSettings.Content, request.Key);
-            if (!File.Exists(file)) { errorCallback(new PlayFabError { Error = "ContentNotFound", ErrorMessage = request.Key }); return; }
             resultCallback(new GetContentDownloadUrlResult { URL = new Uri(Path.GetFullPath(file)).AbsoluteUri, Request = request });
         }
     }

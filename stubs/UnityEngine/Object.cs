@@ -97,6 +97,8 @@ namespace UnityEngine
             m_components.Add(c);
             foreach (var req in type.GetCustomAttributes<RequireComponent>(true))
                 if (GetComponent(req.m_type) == null) AddComponent(req.m_type);
+            // As Unity: a box collider added to a sprite takes the sprite's size.
+            if (c is BoxCollider2D box && GetComponent<SpriteRenderer>()?.sprite is Sprite sprite) box.size = sprite.bounds.size;
             Engine.ComponentAdded(c);
             return c;
         }

@@ -68,6 +68,7 @@ namespace UnityEngine
         public void SetTextureScale(string n, Vector2 v) => m_scales[n] = v;
         public Vector2 GetTextureScale(string n) => m_scales.TryGetValue(n, out var v) ? v : Vector2.one;
         public void SetTexture(string n, Texture t) { m_textures[n] = t; if (n == "_MainTex") mainTexture = t; }
+        public Texture GetTexture(string n) => m_textures.TryGetValue(n, out var t) ? t : null;
         public void SetInt(string n, int v) => SetFloat(n, v);
         public int GetInt(string n) => (int)GetFloat(n);
         /// <summary>Blends the colours and floats of two materials.</summary>
