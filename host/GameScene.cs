@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using CrimsonNotification;
 using UnityEngine;
 using static Host.SceneKit;
@@ -15,8 +16,10 @@ namespace Host
             // Made first, so that its Awake sets the debug flags before the objects it drives wake.
             var debug = Add<DebugMode>(Obj("DEBUG"));
 
-            var rig = Obj("CameraRig");
+            // The rig that TilesManager scrolls holds the camera at its origin, as a restart puts it.
+            var rig = Obj("CameraRig", z: -10);
             var mainCam = Cam("Main Camera", "MainCamera", rig.transform);
+            mainCam.transform.localPosition = Vector3.zero;
             Add<Animation>(mainCam.gameObject);
             var bgCam = Cam("BG Camera", "BGCamera", null, 100f);
             var scoreCam = Cam("Score Camera", "ScoreCamera", null, 200f);
@@ -93,7 +96,7 @@ namespace Host
             stats.m_markerPrefab = Marker("Marker");
             stats.m_markerHighscorePrefab = Marker("MarkerHighscore");
 
-            BuildBackground(bgCam);
+            var background = BuildBackground(bgCam);
 
             var score = Obj("Score", scoreCam.transform, 0, 5.5f, 10);
             Text(score, "0");
@@ -109,11 +112,100 @@ namespace Host
             Add<PauseScreen>(pause);
             Text(Obj("PausedLabel", pause.transform, 0, 3.5f), "PAUSED");
             SetField(customAds, "buttonCustomAdsManager", BuildPauseButtons(pause.transform, mainCam));
+            BuildMenu(pause.transform, mainCam);
+            BuildPowerUps(mainCam, background);
 
+            SetDebugModes(debug);
             debug.m_characterReference = dot;
             debug.m_tilesReference = tiles;
             debug.m_rateMeReference = rateMe;
             debug.playFabManager = playFab;
+        }
+
+        /// <summary>
+        /// The debug modes that GAME_DEBUG names (comma separated DebugMode fields, as
+        /// "m_godMode,m_langTestMode,m_langToTest=French"), as they would be ticked in the scene.
+        /// </summary>
+        static void SetDebugModes(DebugMode debug)
+        {
+            foreach (var mode in (System.Environment.GetEnvironmentVariable("GAME_DEBUG") ?? "").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                var parts = mode.Trim().Split('=');
+                var field = typeof(DebugMode).GetField(parts[0]);
+                field.SetValue(debug, parts.Length > 1 ? System.Enum.Parse(field.FieldType, parts[1]) : true);
+            }
+        }
+
+        /// <summary>The pause menu: sound, about, language and like buttons, the language's code and its flags.</summary>
+        static void BuildMenu(Transform pause, Camera cam)
+        {
+            var sound = Button<SoundButton>("Sound", pause, -3f, 5.5f, 0.8f, 0.8f);
+            sound.m_soundOn = Obj("SoundOn", sound.transform);
+            sound.m_soundOff = Obj("SoundOff", sound.transform);
+            sound.m_soundOnClicked = Obj("SoundOnClicked", sound.transform);
+            sound.m_soundOffClicked = Obj("SoundOffClicked", sound.transform);
+            Button<AboutButton>("AboutOpen", pause, -2f, 5.5f, 0.8f, 0.8f);
+            var languageButton = Button<LanguageButton>("Language", pause, -1f, 5.5f, 0.8f, 0.8f);
+            var code = Text(Obj("LanguageCode", languageButton.transform, 0, -0.6f), "");
+            Add<LanguageManager>(pause.gameObject, m => m.language = code);
+            var flags = Obj("LanguageFlags", languageButton.transform);
+            Add<LanguageParentManager>(flags);
+            foreach (LanguageManager.Language language in System.Enum.GetValues(typeof(LanguageManager.Language)))
+                SetField(Add<Language>(Obj("Flag" + language, flags.transform)), "language", language);
+            var like = Button<LikeMeGameplayButton>("LikeMeGameplay", pause, 0f, 5.5f, 0.8f, 0.8f);
+            like.m_clicked = Obj("Clicked", like.transform);
+            like.m_released = Obj("Released", like.transform);
+            like.m_releasedN2 = Obj("ReleasedN2", like.transform);
+            foreach (var (id, y) in new[] { ("game_press_me", -1.2f), ("game_stay_on", -2f), ("game_line", -2.5f) })
+            {
+                var hint = Obj(id, pause, 0, y);
+                Text(hint, "");
+                Add<LocalizedText>(hint, l => { l.m_id = id; l.m_updateMode = E_UpdateMode.OnEnable; });
+            }
+        }
+
+        /// <summary>The power-up buttons that fly in on a pause, the icons of the power-ups in use, and their effects.</summary>
+        static void BuildPowerUps(Camera cam, Background background)
+        {
+            var root = Obj("PowerUps");
+            var manager = Add<PowerAnimManager>(root);
+            manager.buttonGraphics = new[] { PowerUpManager.PowerUp.Fly, PowerUpManager.PowerUp.ObstacleDestroy, PowerUpManager.PowerUp.SlowMotion }
+                .Select(p => new PowerAnimManager.ButtonGraphic { powerUpType = p, clicked = new Sprite { name = p + "Clicked" }, released = new Sprite { name = p + "Released" } }).ToArray();
+            GameObject Holder(string name, int i)
+            {
+                var holder = Obj(name + i, cam.transform, 0, 0, 4);
+                Add<GUIAdjuster>(holder, a => a.m_camera = cam);
+                return holder;
+            }
+            manager.powerAnimators = Enumerable.Range(0, 3).Select(i =>
+            {
+                var animator = Add<PowerButtonAnimator>(Obj("PowerButton" + i, Holder("PowerButtonHolder", i).transform));
+                var button = Button<PowerUpButtons>("PowerUp" + i, animator.transform, 0, 0, 0.8f, 0.8f);
+                button.m_clicked = Obj("Clicked", button.transform);
+                button.m_released = Obj("Released", button.transform);
+                Sprite(button.m_clicked);
+                Sprite(button.m_released);
+                return animator;
+            }).ToArray();
+            manager.powerUsedAnimators = Enumerable.Range(0, 3).Select(i =>
+            {
+                var used = Add<PowerUsedAnimator>(Obj("PowerUsed" + i, Holder("PowerUsedHolder", i).transform));
+                SetField(used, "icon", Sprite(Obj("Icon", used.transform)));
+                SetField(used, "progressBar", Sprite(Obj("Progress", used.transform), "Custom/Cutoff"));
+                return used;
+            }).ToArray();
+
+            var effect = Obj("PowerUpEffect", cam.transform, 0, 0, 1);
+            var teeth = Obj("Teeth", effect.transform);
+            var teethLogic = Add<TeethLogic>(teeth, t => t.teeths = Enumerable.Range(0, 4).Select(i => Obj("Tooth" + i, teeth.transform, -1.5f + i, 6f).transform).ToArray());
+            Add<PowerUpEffect>(effect, e =>
+            {
+                e.backgroundScript = background;
+                e.obstacleSpr = Sprite(Obj("ObstacleEffect", effect.transform));
+                e.flySpr = Sprite(Obj("FlyEffect", effect.transform));
+                e.maskBgSpr = Sprite(Obj("MaskBg", effect.transform));
+                e.teethLogic = teethLogic;
+            });
         }
 
         /// <summary>A button made of a collider and its pressed and released looks.</summary>
@@ -318,7 +410,7 @@ namespace Host
             });
         }
 
-        static void BuildBackground(Camera bgCam)
+        static Background BuildBackground(Camera bgCam)
         {
             var g = Obj("Background", bgCam.transform, 0, 0, 10);
             g.transform.localScale = new Vector3(8f, 14f, 1f);
@@ -328,7 +420,7 @@ namespace Host
             Add<MeshRenderer>(g, r => r.sharedMaterial = material);
             var left = Quad(Obj("StrokeLeft", g.transform, -0.5f, 0));
             var right = Quad(Obj("StrokeRight", g.transform, 0.5f, 0));
-            Add<Background>(g, b =>
+            return Add<Background>(g, b =>
             {
                 b.m_bgCamera = bgCam;
                 b.m_gameOverMaterial = Blank("Custom/BackgroundGameOver");

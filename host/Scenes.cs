@@ -15,6 +15,9 @@ namespace Host
             Register("Eula", EulaScene.Build);
             Register("GameOverRank", GameOverRankScene.Build);
             Register("Continue", ContinueScene.Build);
+            Register("About", PopupScenes.BuildAbout);
+            Register("RateMe", PopupScenes.BuildRateMe);
+            Register("LikeMe", PopupScenes.BuildLikeMe);
         }
 
         static void Register(string name, System.Action builder)

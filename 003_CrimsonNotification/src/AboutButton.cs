@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AboutButton : GUIBase 
+{
+    public override void OnClickEnded()
+    {
+        SingletonPerScene<GameManager>.Instance.AboutPressed();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AboutCloseButton : GUIBase 
+{
+    public override void OnClickEnded()
+    {
+        SingletonPerScene<GameManager>.Instance.AboutClosed();
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LikeMeCloseButton : GUIBase 
+{
+    public override void OnClickEnded()
+    {
+        SingletonPerScene<GameManager>.Instance.LikeMeClosed();
+    }
+}
