@@ -205,6 +205,7 @@ namespace Host
                 e.flySpr = Sprite(Obj("FlyEffect", effect.transform));
                 e.maskBgSpr = Sprite(Obj("MaskBg", effect.transform));
                 e.teethLogic = teethLogic;
+                e.slowMoPitchCurve = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0.6f));
             });
         }
 
