@@ -43,6 +43,10 @@ namespace Host
             var login = Button<SocialButtons>("Login", t, -2.5f, -5.5f, 1f, 1f, b => b.m_buttonType = SocialButtons.ButtonType.GameCenter).gameObject;
             var preloader = Button<SocialButtons>("Leaderboards", t, -2.5f, -5.5f, 1f, 1f, b => b.m_buttonType = SocialButtons.ButtonType.Leaderboards).gameObject;
             preloader.SetActive(false);
+            Button<SocialButtons>("LeaderboardBest", t, -1.5f, -6.3f, 1f, 0.6f, b => b.m_buttonType = SocialButtons.ButtonType.Leaderboards_best);
+            Button<SocialButtons>("LeaderboardTotal", t, 1.5f, -6.3f, 1f, 0.6f, b => b.m_buttonType = SocialButtons.ButtonType.Leaderboards_total);
+            Button<SocialButtons>("Facebook", t, 1.5f, -5.5f, 1f, 0.6f, b => b.m_buttonType = SocialButtons.ButtonType.Facebook);
+            Button<SocialButtons>("Twitter", t, 2.7f, -5.5f, 1f, 0.6f, b => b.m_buttonType = SocialButtons.ButtonType.Twitter);
             Button<RestartGameOver>("Restart", t, 0, -4.5f, 2f, 1f);
 
             var text = Add<GameOverTextAnim>(root);
