@@ -31,6 +31,8 @@ namespace Host
             for (int layer = 0; layer < 32; layer++) Physics2D.IgnoreLayerCollision(11, layer);
             Scenes.RegisterAll();
             UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
+            // The scene loads at the end of the first frame and draws its first frame in the second.
+            Engine.Step();
             Engine.Step();
         }
 
@@ -61,7 +63,8 @@ namespace Host
             return true;
         }
 
-        public void Key(KeyCode key) { Input.Key(key); Engine.Step(); }
+        /// <summary>The key goes down in one frame and up in the next.</summary>
+        public void Key(KeyCode key) { Input.Key(key); Engine.Step(); Engine.Step(); }
 
         /// <summary>The app leaves the screen (pause) or comes back (resume).</summary>
         public void Pause(bool paused)

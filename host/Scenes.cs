@@ -18,6 +18,9 @@ namespace Host
             Register("About", PopupScenes.BuildAbout);
             Register("RateMe", PopupScenes.BuildRateMe);
             Register("LikeMe", PopupScenes.BuildLikeMe);
+            Register("Loading", OtherScenes.BuildLoading);
+            Register("FlurryExample", OtherScenes.BuildFlurryExample);
+            Register("MobilecoreExample", OtherScenes.BuildMobilecoreExample);
         }
 
         static void Register(string name, System.Action builder)

@@ -150,6 +150,11 @@ namespace UnityEngine
             if (b.m_enabled) Wake(mb); else Sleep(mb);
         }
 
+        internal static void DestroyAll()
+        {
+            foreach (var g in Objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
+        }
+
         internal static void DestroyLater(Object obj, float t) => s_toDestroy.Add((obj, Time.time + t));
 
         internal static void DestroyNow(Object obj)

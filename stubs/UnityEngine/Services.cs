@@ -33,8 +33,7 @@ namespace UnityEngine
         public static void Move(Vector2 p) { mousePosition = p; }
         public static void Release(Vector2 p) { mousePosition = p; s_held = false; s_up = true; }
         /// <summary>A key goes down in this frame and up in the next.</summary>
-        public static void Key(KeyCode key) { s_keysDown.Add(key); s_pendingUp.Add(key); }
-        static readonly HashSet<KeyCode> s_pendingUp = new HashSet<KeyCode>();
+        public static void Key(KeyCode key) => s_keysDown.Add(key);
 
         internal static void EndFrame()
         {
@@ -42,7 +41,6 @@ namespace UnityEngine
             s_keysUp.Clear();
             foreach (var k in s_keysDown) s_keysUp.Add(k);
             s_keysDown.Clear();
-            s_pendingUp.Clear();
         }
         internal static void Reset() { s_held = s_down = s_up = false; s_keysDown.Clear(); s_keysUp.Clear(); mousePosition = Vector3.zero; acceleration = Vector3.zero; }
     }
@@ -65,7 +63,15 @@ namespace UnityEngine
         /// <summary>The URLs opened, for the host and tests.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); Engine.Broadcast("OnApplicationQuit"); PlayerPrefs.Save(); Engine.QuitRequested = true; }
+        /// <summary>As Unity on quitting: OnApplicationQuit, then every object is destroyed, and PlayerPrefs are written.</summary>
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            Engine.Broadcast("OnApplicationQuit");
+            Engine.DestroyAll();
+            PlayerPrefs.Save();
+            Engine.QuitRequested = true;
+        }
         public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
     }
 
