@@ -16,8 +16,8 @@ namespace Host
 
         public Driver(TextWriter output = null) { Out = output ?? Console.Out; }
 
-        /// <summary>A fresh player: no objects, PlayerPrefs read again from dataPath, the project's layers named.</summary>
-        public void Start(string scene, string dataPath)
+        /// <summary>A fresh player: no objects, PlayerPrefs read again from dataPath, the project's layers named; beforeFirstFrame runs once the scene is built.</summary>
+        public void Start(string scene, string dataPath, Action beforeFirstFrame = null)
         {
             Statics.Restore();
             Engine.Reset();
@@ -33,6 +33,7 @@ namespace Host
             UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
             // The scene loads at the end of the first frame and draws its first frame in the second.
             Engine.Step();
+            beforeFirstFrame?.Invoke();
             Engine.Step();
         }
 

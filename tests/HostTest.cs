@@ -13,7 +13,7 @@ namespace Tests
 
         protected HostTest() { m_driver = new Driver(m_output); }
 
-        protected void Start(string scene = "GameScene") => m_driver.Start(scene, m_dataPath);
+        protected void Start(string scene = "GameScene", System.Action beforeFirstFrame = null) => m_driver.Start(scene, m_dataPath, beforeFirstFrame);
 
         /// <summary>A new start of the program on the same PlayerPrefs.</summary>
         protected void Restart(string scene = "GameScene")
@@ -25,8 +25,7 @@ namespace Tests
         /// <summary>Starts GameScene and accepts the EULA of a first start; beforeFirstFrame runs once the scene is built.</summary>
         protected void StartPlaying(System.Action beforeFirstFrame = null)
         {
-            Start();
-            beforeFirstFrame?.Invoke();
+            Start("GameScene", beforeFirstFrame);
             m_driver.Wait(0.2f);
             if (GameObject.Find("Accept") != null) m_driver.Tap("Accept");
             m_driver.Wait(1f);
