@@ -160,19 +160,21 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (obj.m_destroyed) return;
-            if (obj is GameObject g)
+            if (obj is GameObject root)
             {
-                foreach (var child in g.transform.m_children.ToList()) DestroyNow(child.gameObject);
-                foreach (var c in g.m_components.OfType<MonoBehaviour>().ToList())
+                // As Unity: the whole hierarchy is disabled first, then destroyed.
+                var objects = root.transform.SelfAndDescendants().Select(t => t.gameObject).ToList();
+                var behaviours = objects.SelectMany(g => g.m_components.OfType<MonoBehaviour>()).ToList();
+                foreach (var c in behaviours) Sleep(c);
+                foreach (var c in behaviours) if (c.m_awoken) Call(c, "OnDestroy");
+                foreach (var g in objects)
                 {
-                    Sleep(c);
-                    if (c.m_awoken) Call(c, "OnDestroy");
+                    foreach (var c in g.m_components) { c.m_destroyed = true; StopAll(c); }
+                    g.m_destroyed = true;
+                    Objects.Remove(g);
                 }
-                foreach (var c in g.m_components) { c.m_destroyed = true; StopAll(c); }
-                g.transform.m_parent?.m_children.Remove(g.transform);
-                g.transform.m_parent = null;
-                g.m_destroyed = true;
-                Objects.Remove(g);
+                root.transform.m_parent?.m_children.Remove(root.transform);
+                root.transform.m_parent = null;
             }
             else if (obj is Component c && !(c is Transform))
             {
