@@ -7,16 +7,6 @@ namespace Tests
     /// <summary>Banner, Continue, rewards and interstitial, with each ad network, through the host.</summary>
     public class AdsTests : HostTest
     {
-        /// <summary>Climbs until the score reaches the given value, then leaves the line.</summary>
-        void LoseWithScore(int score)
-        {
-            CharacterDot.Instance.m_godMode = true;
-            PressDot();
-            DragBy(0, 400);
-            for (int i = 0; i < 600 && StatsManager.Instance.Score < score; i++) m_driver.Wait(0.05f);
-            CharacterDot.Instance.m_godMode = false;
-            DragBy(250, 0);
-        }
 
         static GameObject Active(string name) => GameObject.Find(name);
 

@@ -31,6 +31,17 @@ namespace Tests
             m_driver.Wait(1f);
         }
 
+        /// <summary>Climbs until the score reaches the given value, kept alive on the way as god mode does, then leaves the line.</summary>
+        protected void LoseWithScore(int score)
+        {
+            CharacterDot.Instance.m_godMode = true;
+            PressDot();
+            DragBy(0, 400);
+            for (int i = 0; i < 600 && StatsManager.Instance.Score < score; i++) m_driver.Wait(0.05f);
+            CharacterDot.Instance.m_godMode = false;
+            DragBy(250, 0);
+        }
+
         protected static Vector3 DotOnScreen() => Camera.main.WorldToScreenPoint(CharacterDot.Instance.transform.position);
 
         /// <summary>Touches the dot and holds it.</summary>

@@ -14,23 +14,13 @@ namespace Tests
         static bool AdsHeldBack => (bool)typeof(AdAdapter).GetProperty("p_blockBGAds", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
             .GetValue(UnityEngine.Object.FindObjectOfType<AdAdapter>());
 
-        /// <summary>Climbs until the score reaches the given value, then leaves the line, and waits for the game-over screen.</summary>
-        void LoseWithScore(int score)
-        {
-            CharacterDot.Instance.m_godMode = true;
-            PressDot();
-            DragBy(0, 400);
-            for (int i = 0; i < 600 && StatsManager.Instance.Score < score; i++) m_driver.Wait(0.05f);
-            CharacterDot.Instance.m_godMode = false;
-            DragBy(250, 0);
-            m_driver.Wait(5f);
-        }
 
         [Fact]
         public void SigningInReportsTheScoresShowsTheRanksAndLastsToTheNextStart()
         {
             StartPlaying();
             LoseWithScore(4);
+            m_driver.Wait(5f);
             int best = StatsManager.Instance.HighScore;
             m_driver.Tap("Login");
             Assert.Null(GameObject.Find("Login"));
@@ -53,12 +43,14 @@ namespace Tests
         {
             StartPlaying();
             LoseWithScore(2);
+            m_driver.Wait(5f);
             m_driver.Tap("Login");
             m_driver.Tap("Restart");
             m_driver.Wait(1.5f);
             int total = StatsManager.Instance.TotalDistance;
             Debug.Lines.Clear();
             LoseWithScore(StatsManager.Instance.HighScore + 3);
+            m_driver.Wait(5f);
             int score = StatsManager.Instance.HighScore;
             Assert.True(Logged("Social: score " + score + " reported to best"));
             Assert.True(Logged("Social: score " + (total + score) + " reported to total"));
@@ -79,6 +71,7 @@ namespace Tests
             UseSettings(("unlockNowProbability", "1"), ("unlockNowDownLevel", "-1"));
             StartPlaying();
             LoseWithScore(7);
+            m_driver.Wait(5f);
             m_driver.Tap("UnlockNow");
             m_driver.Wait(3f);
             m_driver.Tap("Restart");
@@ -110,6 +103,7 @@ namespace Tests
         {
             StartPlaying();
             LoseWithScore(3);
+            m_driver.Wait(5f);
             m_driver.Tap("Facebook");
             Assert.Contains(FB.Posts, p => p.Contains(StatsManager.Instance.HighScore.ToString()));
             Assert.True(AdsHeldBack);

@@ -9,21 +9,9 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-public abstract class ISN_Singleton<T> : MonoBehaviour where T : MonoBehaviour
+/// <summary>The iOS plugin's singleton: made on first use and kept across scenes, as the Android plugin's.</summary>
+public abstract class ISN_Singleton<T> : SA_Singleton<T> where T : MonoBehaviour
 {
-    static T s_instance;
-    public static T Instance
-    {
-        get
-        {
-            if (s_instance == null)
-            {
-                s_instance = FindObjectOfType<T>() ?? new GameObject(typeof(T).Name).AddComponent<T>();
-                DontDestroyOnLoad(s_instance.gameObject);
-            }
-            return s_instance;
-        }
-    }
 }
 
 public class ISN_Result
