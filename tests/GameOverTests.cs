@@ -70,9 +70,11 @@ namespace Tests
             StartPlaying();
             LoseARound();
             Assert.NotNull(GameObject.Find("GameOverRank"));
+            Assert.Equal(0f, GameObject.Find("ActiveTiles").GetComponentInChildren<Renderer>().material.color.a, 2);
 
             m_driver.Tap("Restart");
             m_driver.Wait(1.5f);
+            Assert.Equal(1f, GameObject.Find("ActiveTiles").GetComponentInChildren<Renderer>().material.color.a, 2);
 
             Assert.Null(GameObject.Find("GameOverRank"));
             Assert.Equal(E_GameState.BeforeGameplay, State);

@@ -2,7 +2,7 @@ using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
-/// Fades the active tiles: out on game over, back at once on restart, then in again.
+/// Fades the active tiles' renderers: out on game over, back at once on restart, then in again.
 /// </summary>
 public class SceneFader : MonoBehaviour
 {
@@ -17,29 +17,31 @@ public class SceneFader : MonoBehaviour
 	public void RestartShadersAndAlpha(Transform activeTiles)
 	{
 		DOTween.Kill("SceneFader" + GetInstanceID());
-		foreach (SpriteRenderer r in activeTiles.GetComponentsInChildren<SpriteRenderer>(true))
-		{
-			r.color = new Color(r.color.r, r.color.g, r.color.b, 1f);
-		}
+		SetAlpha(activeTiles, 1f);
 	}
 
 	public void PlayRestartSequence(Transform activeTiles)
 	{
-		foreach (SpriteRenderer r in activeTiles.GetComponentsInChildren<SpriteRenderer>(true))
-		{
-			r.color = new Color(r.color.r, r.color.g, r.color.b, 0f);
-		}
+		SetAlpha(activeTiles, 0f);
 		FadeTo(activeTiles, 1f, m_fadeInDuration);
+	}
+
+	private void SetAlpha(Transform activeTiles, float alpha)
+	{
+		foreach (Renderer r in activeTiles.GetComponentsInChildren<Renderer>(true))
+		{
+			Color c = r.material.color;
+			r.material.color = new Color(c.r, c.g, c.b, alpha);
+		}
 	}
 
 	private void FadeTo(Transform activeTiles, float alpha, float duration)
 	{
 		DOTween.Kill("SceneFader" + GetInstanceID());
-		foreach (SpriteRenderer r in activeTiles.GetComponentsInChildren<SpriteRenderer>())
+		foreach (Renderer r in activeTiles.GetComponentsInChildren<Renderer>())
 		{
-			SpriteRenderer target = r;
-			float start = target.color.a;
-			DOTween.To(a => target.color = new Color(target.color.r, target.color.g, target.color.b, a), start, alpha, duration).SetId("SceneFader" + GetInstanceID());
+			Color c = r.material.color;
+			r.material.DOColor(new Color(c.r, c.g, c.b, alpha), duration).SetId("SceneFader" + GetInstanceID());
 		}
 	}
 }
