@@ -83,7 +83,7 @@ namespace PlayFab.ClientModels
 
 namespace PlayFab.AdminModels
 {
-    public class GetContentListRequest { public string Prefix; }
+    public class GetContentListRequest { }
     public class ContentInfo { public string Key; public uint Size; }
     public class GetContentListResult { public List<ContentInfo> Contents; public int ItemCount; }
 }

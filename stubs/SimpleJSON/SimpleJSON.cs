@@ -24,7 +24,6 @@ namespace SimpleJSON
         public float AsFloat => float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : 0f;
         public bool AsBool => bool.TryParse(Value, out bool b) ? b : AsInt != 0;
         public JSONArray AsArray => this as JSONArray;
-        public JSONClass AsObject => this as JSONClass;
 
         internal abstract void Write(StringBuilder sb);
         public override string ToString() { var sb = new StringBuilder(); Write(sb); return sb.ToString(); }

@@ -31,7 +31,6 @@ namespace UnityEngine
         public static int FrameCount { get; private set; }
 
         public static void RegisterScene(string name, Action builder) => s_sceneBuilders[name] = builder;
-        public static bool HasScene(string name) => s_sceneBuilders.ContainsKey(name);
 
         /// <summary>Forgets every object, scene, timer and static state: a new start of the player.</summary>
         public static void Reset()
@@ -400,17 +399,16 @@ namespace UnityEngine
         }
 
         // ---- invokes ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat) =>
-            Invokes.Add(new Invocation { m_owner = owner, m_method = method, m_time = Time.time + delay, m_repeat = repeat });
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay) =>
+            Invokes.Add(new Invocation { m_owner = owner, m_method = method, m_time = Time.time + delay });
 
         static void RunInvokes()
         {
             foreach (var i in Invokes.Where(i => i.m_time <= Time.time).OrderBy(i => i.m_time).ToList())
             {
                 if (!Invokes.Contains(i)) continue;
-                if (i.m_repeat > 0) i.m_time += i.m_repeat; else Invokes.Remove(i);
-                if (i.m_owner.m_destroyed) { Invokes.Remove(i); continue; }
-                if (i.m_owner.gameObject.activeInHierarchy || i.m_repeat <= 0) Call(i.m_owner, i.m_method);
+                Invokes.Remove(i);
+                if (!i.m_owner.m_destroyed) Call(i.m_owner, i.m_method);
             }
         }
 
@@ -490,7 +488,7 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_owner;
         internal string m_method;
-        internal float m_time, m_repeat;
+        internal float m_time;
     }
 
     public class YieldInstruction { }
@@ -520,10 +518,8 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time => s_fixedOverride >= 0 ? s_fixedOverride : s_time;
-        public static int frameCount => Engine.FrameCount;
 
         internal static void Advance()
         {
@@ -544,7 +540,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => Engine.LoadedScenes.Contains(name);
     }
 
     class AsyncLoad : AsyncOperation

@@ -174,7 +174,6 @@ namespace UnityEngine
                 Engine.EnabledChanged(this);
             }
         }
-        public bool isActiveAndEnabled => m_enabled && gameObject.activeInHierarchy;
         internal override bool IsEnabledForFind => true;
     }
 
@@ -192,10 +191,8 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.m_methodName == methodName);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.m_routines.Count > 0 && c.m_routines[0] == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
 
-        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
+        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
         public void CancelInvoke() => Engine.Invokes.RemoveAll(i => i.m_owner == this);
         public void CancelInvoke(string methodName) => Engine.Invokes.RemoveAll(i => i.m_owner == this && i.m_method == methodName);
         public bool IsInvoking(string methodName) => Engine.Invokes.Any(i => i.m_owner == this && i.m_method == methodName);
@@ -239,7 +236,6 @@ namespace UnityEngine
         }
         public Transform root => m_parent == null ? this : m_parent.root;
         public int childCount => m_children.Count;
-        public Transform GetChild(int i) => m_children[i];
         public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
         public Transform Find(string n)
         {
@@ -280,7 +276,6 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) => Vector3.From(System.Numerics.Vector3.Transform(p.N, WorldMatrix));
         public Vector3 InverseTransformPoint(Vector3 p) => Vector3.From(System.Numerics.Vector3.Transform(p.N, InverseWorld));
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public void Translate(Vector3 v, Space space = Space.Self) => position += space == Space.Self ? rotation * v : v;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 euler, Space space = Space.Self)

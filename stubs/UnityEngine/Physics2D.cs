@@ -90,7 +90,6 @@ namespace UnityEngine
         public void MoveRotation(float angle) => rotation = angle;
         public void Sleep() => m_asleep = true;
         public void WakeUp() => m_asleep = false;
-        public bool IsSleeping() => m_asleep;
     }
 
     public struct RaycastHit2D
@@ -111,7 +110,6 @@ namespace UnityEngine
             s_layers[index] = name;
         }
         public static int NameToLayer(string name) => s_layers.IndexOf(name);
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_layers.Count ? s_layers[layer] : "";
         public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 

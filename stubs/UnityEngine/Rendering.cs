@@ -141,8 +141,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool loop, mute;
+        public float pitch = 1f;
+        public bool loop;
         bool m_playing;
         public bool isPlaying => m_playing;
         /// <summary>The clips played, in order, for the host and tests.</summary>
@@ -214,7 +214,6 @@ namespace UnityEngine
         public void SetReplacementShader(Shader shader, string replacementTag) => m_replacementShader = shader;
         /// <summary>Nothing is drawn.</summary>
         public void RenderWithShader(Shader shader, string replacementTag) { }
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public int cullingMask = -1;
         public float depth;

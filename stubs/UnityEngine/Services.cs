@@ -171,7 +171,6 @@ namespace UnityEngine
     public sealed class WWWForm
     {
         internal readonly Dictionary<string, string> m_fields = new Dictionary<string, string>();
-        public void AddField(string name, string value) => m_fields[name] = value;
     }
 
     /// <summary>Makes the real request; file:// reads the file.</summary>

@@ -21,9 +21,6 @@ public class IronSourceError
 
 public class IronSourcePlacement
 {
-    public string placementName = "DefaultRewardedVideo";
-    public string rewardName = "Virtual Item";
-    public int rewardAmount = 1;
 }
 
 public class IronSourceEvents : MonoBehaviour
