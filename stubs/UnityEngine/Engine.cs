@@ -20,6 +20,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly List<MonoBehaviour> s_awakeQueue = new List<MonoBehaviour>();
         static int s_loading;
+        static bool s_started;
         static float s_fixedTime;
 
         internal static string CurrentScene = "";
@@ -38,7 +39,7 @@ namespace UnityEngine
             foreach (var g in Objects.ToList()) g.m_destroyed = true;
             foreach (var g in Objects) foreach (var c in g.m_components) c.m_destroyed = true;
             Objects.Clear(); Invokes.Clear(); s_coroutines.Clear(); s_toDestroy.Clear(); s_pendingLoads.Clear(); s_awakeQueue.Clear();
-            LoadedScenes.Clear(); CurrentScene = ""; QuitRequested = false; FrameCount = 0; s_fixedTime = 0; s_loading = 0;
+            LoadedScenes.Clear(); CurrentScene = ""; QuitRequested = false; FrameCount = 0; s_fixedTime = 0; s_loading = 0; s_started = false;
             LateFrame = null;
             Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); Debug.Lines.Clear(); Application.OpenedUrls.Clear(); Physics2D.Reset(); PlayerPrefs.Reload(); GUI.Reset();
             ResetHooks?.Invoke();
@@ -71,6 +72,9 @@ namespace UnityEngine
                 if (g.activeInHierarchy) WakeObject(g);
             if (additive) CurrentScene = previous.Length > 0 ? previous : name;
             SceneManagement.SceneManager.RaiseLoaded(name, additive);
+            // As Unity: every scene loaded after the first one is announced to the objects by its index.
+            if (s_started) Broadcast("OnLevelWasLoaded", s_sceneBuilders.Keys.ToList().IndexOf(name));
+            s_started = true;
         }
 
         internal static void UnloadScene(string name)
