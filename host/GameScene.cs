@@ -32,7 +32,7 @@ namespace Host
             Add<GoogleTagManagerPlugin>(managers);
             var playFab = Add<PlayFabManager>(managers);
             var game = Add<GameManager>(managers);
-            var input = Add<InputManager>(managers, i =>
+            Add<InputManager>(managers, i =>
             {
                 i.m_controllerCamera = mainCam;
                 i.m_lowerMoveVPBorder = new Vector2(0.05f, 0.08f);
