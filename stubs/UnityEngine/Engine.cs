@@ -11,14 +11,12 @@ namespace UnityEngine
     public static class Engine
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();
-        internal static IEnumerable<GameObject> ObjectsInScene() => Objects;
         internal static readonly List<Invocation> Invokes = new List<Invocation>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float time)> s_toDestroy = new List<(Object, float)>();
         static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
         static readonly List<SceneManagement.AsyncLoad> s_pendingLoads = new List<SceneManagement.AsyncLoad>();
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
-        static readonly List<MonoBehaviour> s_awakeQueue = new List<MonoBehaviour>();
         static int s_loading;
         static bool s_started;
         static float s_fixedTime;
@@ -36,9 +34,12 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, timer and static state: a new start of the player.</summary>
         public static void Reset()
         {
-            foreach (var g in Objects.ToList()) g.m_destroyed = true;
-            foreach (var g in Objects) foreach (var c in g.m_components) c.m_destroyed = true;
-            Objects.Clear(); Invokes.Clear(); s_coroutines.Clear(); s_toDestroy.Clear(); s_pendingLoads.Clear(); s_awakeQueue.Clear();
+            foreach (var g in Objects)
+            {
+                g.m_destroyed = true;
+                foreach (var c in g.m_components) c.m_destroyed = true;
+            }
+            Objects.Clear(); Invokes.Clear(); s_coroutines.Clear(); s_toDestroy.Clear(); s_pendingLoads.Clear();
             LoadedScenes.Clear(); CurrentScene = ""; QuitRequested = false; FrameCount = 0; s_fixedTime = 0; s_loading = 0; s_started = false;
             LateFrame = null;
             Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); Debug.Lines.Clear(); Application.OpenedUrls.Clear(); Physics2D.Reset(); PlayerPrefs.Reload(); GUI.Reset();
@@ -200,15 +201,8 @@ namespace UnityEngine
         }
 
         // ---- Instantiate: the whole hierarchy with its field values; references inside point into the clone ----
-        internal static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
-            if (!(original is GameObject) && !(original is Component))
-            {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, new Dictionary<Object, Object>());
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             s_loading++;
@@ -221,7 +215,6 @@ namespace UnityEngine
                 clone.m_dontDestroy = false;
                 foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)))
                     CopyFields(pair.Key, pair.Value, map);
-                if (parent != null) clone.transform.SetParent(parent, false);
                 if (position.HasValue) clone.transform.position = position.Value;
                 if (rotation.HasValue) clone.transform.rotation = rotation.Value;
             }
@@ -457,14 +450,12 @@ namespace UnityEngine
                 DestroyNow(d.obj);
             }
             // A scene whose objects ask for another scene as they wake gets it in the same frame.
-            AsyncLoadFirst:
-            var op = s_pendingLoads.FirstOrDefault(o => o.allowSceneActivation);
-            if (op != null)
+            SceneManagement.AsyncLoad op;
+            while ((op = s_pendingLoads.FirstOrDefault(o => o.allowSceneActivation)) != null)
             {
                 s_pendingLoads.Remove(op);
                 LoadSceneNow(op.m_scene, op.m_additive);
                 op.m_done = true;
-                goto AsyncLoadFirst;
             }
         }
 

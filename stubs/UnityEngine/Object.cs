@@ -38,17 +38,14 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.m_dontDestroy = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null, null);
-        public static Object Instantiate(Object original) => Engine.Clone(original, null, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type) =>
-            Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => type == typeof(GameObject) ? new Object[] { g } : g.m_components.Where(c => type.IsInstanceOfType(c) && c.IsEnabledForFind).Cast<Object>()).ToArray();
+            Engine.Objects.Where(g => g.activeInHierarchy).SelectMany(g => type == typeof(GameObject) ? new Object[] { g } : g.m_components.Where(type.IsInstanceOfType).Cast<Object>()).ToArray();
     }
 
     public class GameObject : Object
@@ -139,7 +136,6 @@ namespace UnityEngine
         public Transform transform => m_gameObject.transform;
         public override string name { get => m_gameObject.name; set => m_gameObject.name = value; }
         public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
-        internal virtual bool IsEnabledForFind => true;
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
@@ -174,7 +170,6 @@ namespace UnityEngine
                 Engine.EnabledChanged(this);
             }
         }
-        internal override bool IsEnabledForFind => true;
     }
 
     public class MonoBehaviour : Behaviour

@@ -220,7 +220,7 @@ namespace UnityEngine
         public Rect rect = new Rect(0, 0, 1, 1);
         public float aspect => (float)Screen.width / Screen.height;
 
-        public static Camera main => Engine.ObjectsInScene().Where(g => g.activeInHierarchy && g.tag == "MainCamera")
+        public static Camera main => Engine.Objects.Where(g => g.activeInHierarchy && g.tag == "MainCamera")
             .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
 
         public Vector3 ViewportToWorldPoint(Vector3 v)
