@@ -389,11 +389,11 @@ namespace Host
         static CharacterDot BuildDot(Camera mainCam)
         {
             var g = Obj("CharacterDot", null, 0, 0, 0);
-            var body = Add<CircleCollider2D>(g, c => { c.radius = 0.15f; c.isTrigger = true; });
+            var body = Add<CircleCollider2D>(g, c => c.radius = 0.15f);
             Add<Rigidbody2D>(g);
             Obj("ScoreReference", g.transform);
             var click = Obj("ClickArea", g.transform, layer: LayerMask.NameToLayer("TouchArea"));
-            var clickCollider = Add<CircleCollider2D>(click, c => { c.radius = 0.9f; c.isTrigger = true; });
+            var clickCollider = Add<CircleCollider2D>(click, c => c.radius = 0.9f);
             var moving = Add<ParticleSystem>(Obj("MovingParticles", g.transform));
             var exploding = Add<ParticleSystem>(Obj("ExplodingParticles", g.transform));
             var dotTween = Obj("DotTween", g.transform);

@@ -38,8 +38,7 @@ namespace Host
 
         public static MeshRenderer Quad(GameObject g, string material = "Sprite") => Add<MeshRenderer>(g, r => r.sharedMaterial = Blank(material));
 
-        public static BoxCollider2D Box(GameObject g, float w, float h, bool trigger = true) =>
-            Add<BoxCollider2D>(g, c => { c.size = new Vector2(w, h); c.isTrigger = trigger; });
+        public static BoxCollider2D Box(GameObject g, float w, float h) => Add<BoxCollider2D>(g, c => c.size = new Vector2(w, h));
 
         public static TextMesh Text(GameObject g, string text) => Add<TextMesh>(g, t => t.text = text);
 

@@ -22,12 +22,12 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal object m_id;
-        internal float m_delay, m_elapsed;
+        internal float m_elapsed;
         internal int m_loops = 1;
         internal LoopType m_loopType;
         internal Ease m_ease = Ease.OutQuad;
         internal TweenCallback m_onComplete;
-        internal bool m_killed, m_started, m_completed, m_nested;
+        internal bool m_killed, m_started, m_completed;
 
         internal abstract float Duration { get; }
         internal float FullDuration => m_loops < 0 ? float.PositiveInfinity : Duration * m_loops;
@@ -58,8 +58,7 @@ namespace DG.Tweening
         internal bool Advance(float dt)
         {
             m_elapsed += dt;
-            if (m_elapsed < m_delay) return false;
-            return GoTo(m_elapsed - m_delay);
+            return GoTo(m_elapsed);
         }
 
         public void Kill(bool complete = false) => DOTween.KillTween(this, complete);
@@ -82,7 +81,7 @@ namespace DG.Tweening
 
     public sealed class Sequence : Tween
     {
-        internal readonly List<(float at, Tween tween, TweenCallback callback)> m_items = new List<(float, Tween, TweenCallback)>();
+        internal readonly List<(float at, Tween tween)> m_items = new List<(float, Tween)>();
         internal float m_length;
         internal Sequence() { m_ease = Ease.Linear; }
         internal override float Duration => m_length;
@@ -91,20 +90,15 @@ namespace DG.Tweening
             float time = fraction * m_length;
             foreach (var item in m_items)
             {
-                if (time < item.at) continue;
-                if (item.tween != null && !item.tween.m_killed && !item.tween.m_completed) item.tween.GoTo(time - item.at);
-                else if (item.callback != null && loop == 0 && !m_fired.Contains(item.callback)) { m_fired.Add(item.callback); item.callback(); }
+                if (time >= item.at && !item.tween.m_killed && !item.tween.m_completed) item.tween.GoTo(time - item.at);
             }
         }
-        readonly HashSet<TweenCallback> m_fired = new HashSet<TweenCallback>();
 
         internal void Add(float at, Tween t)
         {
             DOTween.Detach(t);
-            t.m_nested = true;
-            m_items.Add((at + t.m_delay, t, null));
-            t.m_delay = 0f;
-            m_length = Math.Max(m_length, at + t.FullDuration + 0f);
+            m_items.Add((at, t));
+            m_length = Math.Max(m_length, at + t.FullDuration);
         }
     }
 
@@ -205,13 +199,12 @@ namespace DG.Tweening
         public static T SetId<T>(this T t, object id) where T : Tween { t.m_id = id; return t; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.m_ease = ease; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween { t.m_loops = loops == 0 ? 1 : loops; t.m_loopType = loopType; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.m_delay = delay; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.m_onComplete = action; return t; }
         public static Sequence Append(this Sequence s, Tween t) { s.Add(s.m_length, t); return s; }
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) { s.Add(atPosition, t); return s; }
         public static Sequence PrependInterval(this Sequence s, float interval)
         {
-            for (int i = 0; i < s.m_items.Count; i++) s.m_items[i] = (s.m_items[i].at + interval, s.m_items[i].tween, s.m_items[i].callback);
+            for (int i = 0; i < s.m_items.Count; i++) s.m_items[i] = (s.m_items[i].at + interval, s.m_items[i].tween);
             s.m_length += interval;
             return s;
         }

@@ -9,7 +9,6 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         /// <summary>The point in the collider's own unscaled frame, scaled by the transform.</summary>
