@@ -14,28 +14,36 @@ namespace Host
     {
         public TextWriter Out { get; }
 
-        public Driver(TextWriter output = null) { Out = output ?? Console.Out; }
+        public Driver(TextWriter output = null)
+        {
+            Out = output ?? Console.Out;
+            Scenes.RegisterAll();
+        }
 
-        /// <summary>A fresh player: no objects, PlayerPrefs read again from dataPath, the project's layers named; beforeFirstFrame runs once the scene is built.</summary>
+        /// <summary>A fresh player: no objects, PlayerPrefs read again from dataPath, the project's layers named, the device's language set; beforeFirstFrame runs once the scene is built.</summary>
         public void Start(string scene, string dataPath, Action beforeFirstFrame = null)
         {
             Statics.Restore();
             Engine.Reset();
             Application.persistentDataPath = dataPath;
             Directory.CreateDirectory(dataPath);
+            Application.systemLanguage = DeviceLanguage() ?? SystemLanguage.English;
             LayerMask.DefineLayer(8, "PositiveCollider");
             LayerMask.DefineLayer(9, "Obstacles");
             LayerMask.DefineLayer(10, "MovingObstacle");
             // The dot's touch area takes touches only: it meets nothing in the physics.
             LayerMask.DefineLayer(11, "TouchArea");
             for (int layer = 0; layer < 32; layer++) Physics2D.IgnoreLayerCollision(11, layer);
-            Scenes.RegisterAll();
             UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
             // The scene loads at the end of the first frame and draws its first frame in the second.
             Engine.Step();
             beforeFirstFrame?.Invoke();
             Engine.Step();
         }
+
+        /// <summary>The device's language that GAME_LANGUAGE names (a SystemLanguage, as French); null when it names none or is unset.</summary>
+        public static SystemLanguage? DeviceLanguage() =>
+            Enum.TryParse(Environment.GetEnvironmentVariable("GAME_LANGUAGE"), out SystemLanguage language) ? language : null;
 
         public void Wait(float seconds) => Engine.Run(seconds);
 
@@ -59,6 +67,7 @@ namespace Host
             var input = UnityEngine.Object.FindObjectOfType<InputManager>();
             Camera cam = input != null && input.m_controllerCamera != null ? input.m_controllerCamera : Camera.main;
             Vector3 p = cam.WorldToScreenPoint(target.transform.TransformPoint(target.offset));
+            if (p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) { Out.WriteLine("tap: " + name + " is off the screen"); return false; }
             Press(p.x, p.y);
             Release(p.x, p.y);
             return true;

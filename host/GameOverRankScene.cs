@@ -14,15 +14,28 @@ namespace Host
             var t = root.transform;
 
             TextMesh Label(string name, float x, float y, string text = "0") => Text(Obj(name, t, x, y), text);
+            Add<TweenShowCircleGameOver>(Quad(Obj("Circle", t, 0, 4f, 0.5f)).gameObject);
             var score = Label("RunScore", 0, 4f);
             var shadow = Label("RunScoreShadow", 0.05f, 3.95f);
+
+            // The columns' titles fly in from the left to their places, then float there.
+            Transform Title(string name, float x, float y)
+            {
+                var title = Obj(name, Obj(name + "Place", t, x, y).transform, -8f, 0);
+                Add<TweenShowTxt>(title, s => s.m_parentLocalSpace = true);
+                return title.transform;
+            }
+            var bestTitle = Title("BestTitle", -1.5f, 3f);
+            Localized("over_personal", bestTitle, 0, 0.3f);
+            Localized("over_best", bestTitle, 0, 0);
+            Localized("over_distance", Title("DistanceTitle", 1.5f, 3f), 0, 0.15f);
             var best = Label("BestScore", -1.5f, 2.5f);
             var total = Label("TotalDistance", 1.5f, 2.5f);
-            Label("BestRankText", -1.5f, 1.8f, "BEST RANK");
-            Label("TotalRankText", 1.5f, 1.8f, "TOTAL RANK");
-            var bestRank = Label("BestRank", -1.5f, 1.3f, "-");
-            var totalRank = Label("TotalRank", 1.5f, 1.3f, "-");
+            var bestRank = Label("BestRank", -1.5f, 1.8f, "-");
+            var totalRank = Label("TotalRank", 1.5f, 1.8f, "-");
 
+            Localized("over_next", t, 0, 0.9f);
+            Localized("over_level", t, 0, 0.6f);
             var shutter = Sprite(Obj("SegmentShutter", t, 0, -0.5f), "Custom/Shutter");
             var fastForward = Sprite(Obj("FastForwardShutter", t, 0, -0.5f), "Custom/Shutter");
             fastForward.gameObject.SetActive(false);
@@ -45,9 +58,10 @@ namespace Host
             preloader.SetActive(false);
             Button<SocialButtons>("LeaderboardBest", t, -1.5f, -6.3f, 1f, 0.6f, b => b.m_buttonType = SocialButtons.ButtonType.Leaderboards_best);
             Button<SocialButtons>("LeaderboardTotal", t, 1.5f, -6.3f, 1f, 0.6f, b => b.m_buttonType = SocialButtons.ButtonType.Leaderboards_total);
-            Button<SocialButtons>("Facebook", t, 1.5f, -5.5f, 1f, 0.6f, b => b.m_buttonType = SocialButtons.ButtonType.Facebook);
-            Button<SocialButtons>("Twitter", t, 2.7f, -5.5f, 1f, 0.6f, b => b.m_buttonType = SocialButtons.ButtonType.Twitter);
-            Button<RestartGameOver>("Restart", t, 0, -4.5f, 2f, 1f);
+            // The share buttons shake now and then to be seen.
+            foreach (var (name, x, type) in new[] { ("Facebook", 1.5f, SocialButtons.ButtonType.Facebook), ("Twitter", 2.7f, SocialButtons.ButtonType.Twitter) })
+                Add<TweenSocialButtonShake>(Button<SocialButtons>(name, t, x, -5.5f, 1f, 0.6f, b => b.m_buttonType = type).gameObject, s => { s.start_delay = 2f; s.motion_speed = 0.1f; s.m_angle = 15f; });
+            Localized("over_play", Button<RestartGameOver>("Restart", t, 0, -4.5f, 2f, 1f).transform, 0, 0);
 
             var text = Add<GameOverTextAnim>(root);
             SetField(text, "m_totalDistanceLabels", new List<TextMesh> { total });

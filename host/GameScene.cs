@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using CrimsonNotification;
 using UnityEngine;
 using static Host.SceneKit;
@@ -31,7 +32,6 @@ namespace Host
             Add<SingletonInitializer>(managers, s => s.gaPrefab = analyticsPrefab);
             Add<GoogleTagManagerPlugin>(managers);
             var playFab = Add<PlayFabManager>(managers);
-            var game = Add<GameManager>(managers);
             Add<InputManager>(managers, i =>
             {
                 i.m_controllerCamera = mainCam;
@@ -49,6 +49,8 @@ namespace Host
                 r.m_hiddenAchievements = new AchivementReveal[0];
             });
             var stats = Add<StatsManager>(managers);
+            // After StatsManager, whose saved totals its Start reports.
+            var game = Add<GameManager>(managers);
             Add<SaveLoadManager>(managers);
             var music = Add<AudioSource>(Obj("Music", managers.transform), a => { a.clip = new AudioClip { name = "music" }; a.loop = true; });
             Add<SoundManager>(managers, s =>
@@ -122,18 +124,31 @@ namespace Host
             debug.playFabManager = playFab;
         }
 
-        /// <summary>
-        /// The debug modes that GAME_DEBUG names (comma separated DebugMode fields, as
-        /// "m_godMode,m_langTestMode,m_langToTest=French"), as they would be ticked in the scene.
-        /// </summary>
         static void SetDebugModes(DebugMode debug)
         {
+            foreach (var (field, value) in DebugModes(out _)) field.SetValue(debug, value);
+        }
+
+        /// <summary>
+        /// The debug modes that GAME_DEBUG names (comma separated DebugMode fields, as
+        /// "m_godMode,m_langTestMode,m_langToTest=French"), as they would be ticked in the scene;
+        /// unknown is the first entry that names no mode or no value of it.
+        /// </summary>
+        public static List<(FieldInfo field, object value)> DebugModes(out string unknown)
+        {
+            var modes = new List<(FieldInfo, object)>();
+            unknown = null;
             foreach (var mode in (System.Environment.GetEnvironmentVariable("GAME_DEBUG") ?? "").Split(',', System.StringSplitOptions.RemoveEmptyEntries))
             {
                 var parts = mode.Trim().Split('=');
                 var field = typeof(DebugMode).GetField(parts[0]);
-                field.SetValue(debug, parts.Length > 1 ? System.Enum.Parse(field.FieldType, parts[1]) : true);
+                object value = true;
+                if (field != null && (parts.Length == 1 ? field.FieldType == typeof(bool)
+                    : parts.Length == 2 && field.FieldType.IsEnum && System.Enum.TryParse(field.FieldType, parts[1], out value)))
+                    modes.Add((field, value));
+                else unknown ??= mode.Trim();
             }
+            return modes;
         }
 
         /// <summary>The pause menu: sound, about, language and like buttons, the language's code and its flags.</summary>
@@ -156,12 +171,8 @@ namespace Host
             like.m_clicked = Obj("Clicked", like.transform);
             like.m_released = Obj("Released", like.transform);
             like.m_releasedN2 = Obj("ReleasedN2", like.transform);
-            foreach (var (id, y) in new[] { ("game_press_me", -1.2f), ("game_stay_on", -2f), ("game_line", -2.5f) })
-            {
-                var hint = Obj(id, pause, 0, y);
-                Text(hint, "");
-                Add<LocalizedText>(hint, l => { l.m_id = id; l.m_updateMode = E_UpdateMode.OnEnable; });
-            }
+            foreach (var (id, y) in new[] { ("game_press_me", -1.2f), ("game_hold_to_move", -1.6f), ("game_stay_on", -2f), ("game_line", -2.5f), ("game_touch", -3f), ("game_edges", -3.5f) })
+                Localized(id, pause, 0, y);
         }
 
         /// <summary>The power-up buttons that fly in on a pause, the icons of the power-ups in use, and their effects.</summary>
@@ -229,9 +240,12 @@ namespace Host
         {
             LookButton<RemoveAdsButton>("RemoveAds", pause, 0, 0, "RemoveAdsButton", cam, 0.88f, 0.62f);
             var racer = LookButton<RacerAdButton>("RacerAd", pause, 0, 0, "RacerAdButton", cam, 0.88f, 0.52f);
-            var buttonAd = Add<ButtonCustomAdsManager>(racer.transform.parent.gameObject);
-            var icon = Sprite(Obj("Icon", racer.transform.parent), "Custom/ImageTex");
-            var content = Obj("Content", racer.transform.parent);
+            var holder = racer.transform.parent;
+            var buttonAd = Add<ButtonCustomAdsManager>(holder.gameObject);
+            // The button and its icon show and take touches once the ad has content.
+            var content = Obj("Content", holder);
+            racer.transform.SetParent(content.transform, false);
+            var icon = Sprite(Obj("Icon", content.transform), "Custom/ImageTex");
             content.SetActive(false);
             SetField(buttonAd, "icon", icon);
             SetField(buttonAd, "content", content);

@@ -3,7 +3,7 @@ using static Host.SceneKit;
 
 namespace Host
 {
-    /// <summary>The scenes that start on their own: the loading scene and the two GUI demos.</summary>
+    /// <summary>The scenes that start on their own: the loading scene and the two GUI demos; the interactive ad's placeholder.</summary>
     static class OtherScenes
     {
         public static void BuildLoading()
@@ -20,6 +20,12 @@ namespace Host
                 m.countryChecker = checker;
             });
         }
+
+        /// <summary>
+        /// A blank placeholder (a camera only) for the interactive ad that Loading opens where the
+        /// country allows it: no script of the game belongs to that scene.
+        /// </summary>
+        public static void BuildInteractiveAd() => Cam("InteractiveAdCamera", "MainCamera");
 
         public static void BuildFlurryExample()
         {

@@ -7,20 +7,14 @@ namespace Host
     /// <summary>The About screen and the Rate Me and Like Me popups.</summary>
     static class PopupScenes
     {
-        static TextMesh Localized(string id, Transform parent, float x, float y)
-        {
-            var g = Obj(id, parent, x, y);
-            var text = Text(g, "");
-            Add<LocalizedText>(g, l => { l.m_id = id; l.m_updateMode = E_UpdateMode.OnEnable; });
-            return text;
-        }
-
         public static void BuildAbout()
         {
             var cam = Cam("AboutCamera", "Untagged", null, 4000f);
             var root = Obj("About", null, 4000f, 0, 0);
             Localized("about_about", root.transform, 0, 3f);
             Localized("about_contact", root.transform, 0, 1f);
+            Localized("about_more", root.transform, 0, 0.5f);
+            Localized("about_information", root.transform, 0, 0f);
             Localized("about_version", root.transform, 0, -1f);
             Button<AboutCloseButton>("AboutClose", root.transform, 2.5f, 5f, 1f, 1f);
             Add<AboutManager>(root, m => m.m_cam = cam);
@@ -35,7 +29,8 @@ namespace Host
             {
                 Localized("rate_would_you", root.transform, 0, 1.5f).transform,
                 Localized("rate_to_review", root.transform, 0, 1f).transform,
-                Localized("rate_game", root.transform, 0, 0.5f).transform,
+                Localized("rate_ftl", root.transform, 0, 0.5f).transform,
+                Localized("rate_game", root.transform, 0, 0f).transform,
             };
             Button<RateMeClickedButton>("Rate", root.transform, 0, -2f, 3f, 1f);
             Button<RateCloseButton>("RateClose", root.transform, 2.5f, 5f, 1f, 1f);
@@ -48,6 +43,9 @@ namespace Host
             var cam = Cam("LikeMeCamera", "Untagged", root.transform);
             Localized("like_likeme", root.transform, 0, 3f);
             Localized("like_follow", root.transform, 0, 1.5f);
+            Localized("like_facebook", root.transform, 0, 1f);
+            Localized("like_for_lastest", root.transform, 0, 0.5f);
+            Localized("like_trick", root.transform, 0, 0f);
             var like = Button<LikeMeGameplayButton>("Like", root.transform, 0, -2f, 3f, 1f);
             like.m_clicked = Obj("Clicked", like.transform);
             like.m_released = Obj("Released", like.transform);

@@ -42,6 +42,15 @@ namespace Host
 
         public static TextMesh Text(GameObject g, string text) => Add<TextMesh>(g, t => t.text = text);
 
+        /// <summary>A text in the player's language: the LocalizedText of the id, on an object named after it.</summary>
+        public static TextMesh Localized(string id, Transform parent, float x, float y)
+        {
+            var g = Obj(id, parent, x, y);
+            var text = Text(g, "");
+            Add<LocalizedText>(g, l => { l.m_id = id; l.m_updateMode = E_UpdateMode.OnEnable; });
+            return text;
+        }
+
         /// <summary>A GUI button: a clickable box collider with the given script.</summary>
         public static T Button<T>(string name, Transform parent, float x, float y, float w = 1.2f, float h = 1.2f, Action<T> init = null) where T : Component
         {

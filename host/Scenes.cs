@@ -19,6 +19,7 @@ namespace Host
             Register("RateMe", PopupScenes.BuildRateMe);
             Register("LikeMe", PopupScenes.BuildLikeMe);
             Register("Loading", OtherScenes.BuildLoading);
+            Register("InteractiveAd", OtherScenes.BuildInteractiveAd);
             Register("FlurryExample", OtherScenes.BuildFlurryExample);
             Register("MobilecoreExample", OtherScenes.BuildMobilecoreExample);
         }

@@ -38,6 +38,12 @@ namespace Tests
             var tiles = GameObject.FindWithTag("Tiles").GetComponent<TilesManager>();
             Assert.Null(tiles.TileToUnlock);
             Assert.Contains(E_TileId.Segment5, tiles.m_gameplayTilesId);
+
+            // No segment is left to unlock: the game-over screen hides its shutter.
+            LeaveTheLine();
+            m_driver.Wait(5f);
+            Assert.NotNull(GameObject.Find("GameOverRank"));
+            Assert.Null(GameObject.Find("SegmentShutter"));
         }
 
         [Fact]
@@ -102,20 +108,20 @@ namespace Tests
         {
             try
             {
-                Application.systemLanguage = SystemLanguage.German;
+                Environment.SetEnvironmentVariable("GAME_LANGUAGE", "German");
                 StartPlaying();
                 Assert.Equal(("DE", 3), (PlayerPrefs.GetString("Language_CountryCode"), PlayerPrefs.GetInt("Language")));
 
-                Application.systemLanguage = SystemLanguage.Korean;
+                Environment.SetEnvironmentVariable("GAME_LANGUAGE", "Korean");
                 Restart();
                 Assert.Equal("DE", GameObject.Find("LanguageCode").GetComponent<TextMesh>().text);
 
                 PlayerPrefs.DeleteAll();
-                Application.systemLanguage = SystemLanguage.Unknown;
+                Environment.SetEnvironmentVariable("GAME_LANGUAGE", "Unknown");
                 Restart();
                 Assert.Equal("EN", PlayerPrefs.GetString("Language_CountryCode"));
             }
-            finally { Application.systemLanguage = SystemLanguage.English; }
+            finally { Environment.SetEnvironmentVariable("GAME_LANGUAGE", null); }
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
@@ -156,16 +159,24 @@ namespace Tests
         }
 
         [Fact]
-        public void WithFrenchAsTheSystemLanguageTheTextsAreFrench()
+        public void WithFrenchAsTheDeviceLanguageEveryScreenIsFrench()
         {
-            Application.systemLanguage = SystemLanguage.French;
+            var french = XDocument.Load(Path.Combine(Resources.Folder, "Lang", "fr", "Texts.xml")).Descendants("text").ToDictionary(t => (string)t.Attribute("id"), t => t.Value);
+            Environment.SetEnvironmentVariable("GAME_LANGUAGE", "French");
             try
             {
                 StartPlaying();
-                Assert.Equal("APPUIE", GameObject.Find("game_press_me").GetComponent<TextMesh>().text);
                 Assert.Equal("FR", GameObject.Find("LanguageCode").GetComponent<TextMesh>().text);
+                foreach (var screen in new[] { "About", "RateMe", "LikeMe", "Continue", "GameOverRank" })
+                    SceneManager.LoadScene(screen, LoadSceneMode.Additive);
+                m_driver.Wait(0.1f);
             }
-            finally { Application.systemLanguage = SystemLanguage.English; }
+            finally { Environment.SetEnvironmentVariable("GAME_LANGUAGE", null); }
+
+            // Every text but the markers is placed, in French.
+            var texts = UnityEngine.Object.FindObjectsOfType<LocalizedText>();
+            Assert.Equal(french.Keys.Where(id => !id.StartsWith("marker_")).OrderBy(id => id), texts.Select(t => t.m_id).OrderBy(id => id));
+            foreach (var text in texts) Assert.Equal(french[text.m_id], text.GetComponent<TextMesh>().text);
         }
     }
 }

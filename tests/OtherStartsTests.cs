@@ -1,4 +1,10 @@
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -12,12 +18,40 @@ namespace Tests
         [Fact]
         public void TheLoadingSceneChecksThePartnerAndTheCountryThenLoadsTheGame()
         {
-            Start("Loading");
-            m_driver.Wait(1f);
-            Assert.Null(GameObject.Find("Loading"));
-            Assert.NotNull(GameManager.Instance);
-            Assert.Equal("GameScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.False(PlayerPrefs.HasKey("WasInstalled-com.company.example"));
+            // The country service's answer comes from a proxy on this machine, as http_proxy would set it.
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+            string country = "JP";
+            Task.Run(async () =>
+            {
+                while (true)
+                {
+                    using var client = await proxy.AcceptTcpClientAsync();
+                    var stream = client.GetStream();
+                    var reader = new StreamReader(stream);
+                    while (!string.IsNullOrEmpty(await reader.ReadLineAsync())) { }
+                    string body = "{\"country_code\":\"" + country + "\"}";
+                    await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body));
+                }
+            });
+            try
+            {
+                Start("Loading");
+                m_driver.Wait(1f);
+                Assert.Null(GameObject.Find("Loading"));
+                Assert.NotNull(GameManager.Instance);
+                Assert.Equal("GameScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.False(PlayerPrefs.HasKey("WasInstalled-com.company.example"));
+
+                // A country of InteractiveAdCountries opens the interactive ad instead.
+                country = "PL";
+                Start("Loading");
+                m_driver.Wait(1f);
+                Assert.Null(GameObject.Find("Loading"));
+                Assert.Equal("InteractiveAd", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            }
+            finally { proxy.Stop(); }
         }
 
         [Fact]

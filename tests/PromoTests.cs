@@ -38,6 +38,7 @@ namespace Tests
             StartPlaying();
             Assert.False(ActiveObject("FullScreenImage"));
             Assert.False(ActiveObject("Content"));
+            Assert.False(ActiveObject("RacerAdButton"));
 
             DownloadContent();
             Restart();
@@ -123,11 +124,13 @@ namespace Tests
             m_driver.Wait(0.5f);
             Assert.False(Logged("category=DX"));
 
+            StatsManager.Instance.TotalDistance = 1234;
+            StatsManager.Instance.SaveTotalDistanceToPrefs();
             PlayerPrefs.SetString("_installTime", DateTime.UtcNow.AddDays(-3).AddHours(-1).Ticks.ToString());
             Restart();
             m_driver.Wait(0.5f);
             Assert.True(Logged("category=DX action=DX label=DX value=3"));
-            Assert.True(Logged("category=D3"));
+            Assert.True(Logged("category=D3 action=D3 label=D3 value=1234"));
         }
     }
 }

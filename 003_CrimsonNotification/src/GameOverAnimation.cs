@@ -71,20 +71,21 @@ public class GameOverAnimation : MonoBehaviour
 		}
 
 		float progress = 1f;
+		bool unlocked = false;
 		TileMap tileToUnlock = m_tilesManager.TileToUnlock;
 		if (tileToUnlock != null)
 		{
 			float scoreToUnlock = m_tilesManager.DEBUG_fastUnlock ? 30 : tileToUnlock.m_scoreToUnlock;
 			progress = Mathf.Clamp01(m_tilesManager.ProgressScore / scoreToUnlock);
-			bool unlocked = m_tilesManager.UnlockNextTileAndResetProgress();
+			unlocked = m_tilesManager.UnlockNextTileAndResetProgress();
 			if (unlocked)
 			{
 				m_segmentUnlocked = true;
 				sound.PlaySound(E_Sound.LevelUnlocked);
 				progress = 1f;
 			}
-			yield return StartCoroutine(DoShutterAnimation(tileToUnlock, progress, unlocked));
 		}
+		yield return StartCoroutine(DoShutterAnimation(tileToUnlock, progress, unlocked));
 
 		if (!again)
 		{
@@ -111,7 +112,6 @@ public class GameOverAnimation : MonoBehaviour
 		}
 
 		shutter.gameObject.SetActive(true);
-		shutter.sprite = Resources.Load<Sprite>("Segments/" + tile.m_tile.m_id);
 		yield return StartCoroutine(m_textAnim.ShutterManipulate(shutter.material, "_Progress", m_shownProgress, progress, m_shutterDuration));
 		m_shownProgress = progress;
 		if (unlocked)
