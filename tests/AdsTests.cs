@@ -116,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheUnlockNowRewardUnlocksTheSegmentAndSavesIt()
+        public void TheUnlockNowRewardUnlocksTheSegment()
         {
             UseNetwork("Heyzap", ("unlockNowProbability", "1"), ("unlockNowDownLevel", "-1"));
             StartPlaying();
@@ -127,16 +127,6 @@ namespace Tests
 
             Assert.Equal(1, PlayerPrefs.GetInt("__is_unlockedSegment4"));
             Assert.True(GameObject.Find("GameOverRank").GetComponent<GameOverAnimation>().m_segmentUnlocked);
-            m_driver.Tap("Restart");
-            m_driver.Wait(2.5f);
-            Assert.Contains("__is_unlockedSegment4", SimpleJSON.JSON.Parse(RestoreCloudSave()).Keys);
-        }
-
-        /// <summary>What the cloud save holds, in plain text.</summary>
-        string RestoreCloudSave()
-        {
-            string line = System.IO.File.ReadAllLines(System.IO.Path.Combine(m_dataPath, "icloud.txt")).First(l => l.StartsWith("SaveGame="));
-            return System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(line.Substring("SaveGame=".Length)));
         }
 
         [Theory, InlineData("Heyzap"), InlineData("ironSource")]

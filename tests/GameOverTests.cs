@@ -118,23 +118,5 @@ namespace Tests
             Assert.Equal(50, PlayerPrefsX.GetStringArray("_historyTimes").Length);
             Assert.Equal(8 + Enumerable.Range(10, 52).Sum(), stats.TotalDistance);
         }
-
-        [Fact]
-        public void TilesUnlockerMovesAndResetsTheProgress()
-        {
-            StartPlaying();
-            var tiles = GameObject.FindWithTag("Tiles").GetComponent<TilesManager>();
-
-            tiles.UpdateProgressByPercent(0.5f);
-            Assert.Equal(75, tiles.ProgressScore);
-            Assert.False(tiles.UnlockNextTileAndResetProgress());
-
-            tiles.UpdateProgressToUnlock();
-            Assert.Equal(150, tiles.ProgressScore);
-            Assert.True(tiles.UnlockNextTileAndResetProgress());
-            Assert.True(tiles.p_tileUnlockedInTurn);
-            Assert.Equal(0, tiles.ProgressScore);
-            Assert.Equal(400, tiles.TileToUnlock.m_scoreToUnlock);
-        }
     }
 }

@@ -28,6 +28,22 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHostRefusesUnknownSettingsAndTapsOffTheScreen()
+        {
+            foreach (var (setting, value) in new[] { ("GAME_DEBUG", "m_godmode"), ("GAME_DEBUG", "m_langToTest=Frensh"), ("GAME_LANGUAGE", "Frensh") })
+            {
+                System.Environment.SetEnvironmentVariable(setting, value);
+                try { Assert.Equal(2, Host.Program.Main(new[] { "GameScene" })); }
+                finally { System.Environment.SetEnvironmentVariable(setting, null); }
+            }
+
+            // The power-ups wait beside the screen until a pause flies them in.
+            StartPlaying();
+            Assert.False(m_driver.Tap("PowerUp0"));
+            Assert.Contains("tap: PowerUp0 is off the screen", m_output.ToString());
+        }
+
+        [Fact]
         public void TouchingTheDotStartsTheGame()
         {
             StartPlaying();

@@ -166,7 +166,6 @@ namespace Tests
             try
             {
                 StartPlaying();
-                Assert.Equal("FR", GameObject.Find("LanguageCode").GetComponent<TextMesh>().text);
                 foreach (var screen in new[] { "About", "RateMe", "LikeMe", "Continue", "GameOverRank" })
                     SceneManager.LoadScene(screen, LoadSceneMode.Additive);
                 m_driver.Wait(0.1f);

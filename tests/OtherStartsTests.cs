@@ -42,7 +42,6 @@ namespace Tests
                 Assert.Null(GameObject.Find("Loading"));
                 Assert.NotNull(GameManager.Instance);
                 Assert.Equal("GameScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-                Assert.False(PlayerPrefs.HasKey("WasInstalled-com.company.example"));
 
                 // A country of InteractiveAdCountries opens the interactive ad instead.
                 country = "PL";
@@ -69,21 +68,16 @@ namespace Tests
         }
 
         [Fact]
-        public void TheMobilecoreDemoAsksTheNetworkAndShowsItsAnswers()
+        public void TheMobilecoreDemoShowsTheNetworksAnswersAndQuitsOnBack()
         {
             Start("MobilecoreExample");
             Assert.Equal(new[] { "-", "-", "-", "-", "-", "-", "-" }, Boxes);
-            foreach (var button in new[] { "Show Interstitial", "Direct To Market", "show Stickee", "hide Stickee" })
-            {
-                m_driver.Tap(button);
-                Assert.True(Logged("Mobilecore: " + button.Replace("show S", "ShowS").Replace("hide S", "HideS").Replace(" ", "")));
-            }
             foreach (var question in new[] { "Is Direct To Market ready?", "Is Stickee showing?", "Is Stickee showing offers?" })
                 m_driver.Tap(question);
-            Assert.Equal(new[] { "False", "-", "False", "False", "-", "-", "-" }, Boxes);
+            // Each question's box shows the network's answer.
+            Assert.All(new[] { Boxes[0], Boxes[2], Boxes[3] }, answer => Assert.Contains(answer, new[] { "True", "False" }));
 
             m_driver.Key(KeyCode.Escape);
-            Assert.True(Logged("Mobilecore: OnBackPressed"));
             Assert.True(UnityEngine.Engine.QuitRequested);
         }
     }

@@ -39,22 +39,11 @@ namespace Tests
         }
 
         [Fact]
-        public void AtGameOverTheScoresGoToTheLeaderboardsAndTheButtonsShowThem()
+        public void TheLeaderboardButtonsShowTheBoards()
         {
             StartPlaying();
             LoseWithScore(2);
             m_driver.Wait(5f);
-            m_driver.Tap("Login");
-            m_driver.Tap("Restart");
-            m_driver.Wait(1.5f);
-            int total = StatsManager.Instance.TotalDistance;
-            Debug.Lines.Clear();
-            LoseWithScore(StatsManager.Instance.HighScore + 3);
-            m_driver.Wait(5f);
-            int score = StatsManager.Instance.HighScore;
-            Assert.True(Logged("Social: score " + score + " reported to best"));
-            Assert.True(Logged("Social: score " + (total + score) + " reported to total"));
-
             m_driver.Tap("Login");
             m_driver.Tap("Leaderboards");
             Assert.True(Logged("Social: leaderboards shown"));

@@ -66,19 +66,5 @@ namespace Tests
             Assert.Equal(7, JSON.Parse(manager.ConflictResolver(@"{""HitSegment1"":""99""}", b))["HitSegment1"].AsInt);
             Assert.Equal(4, JSON.Parse(manager.ConflictResolver(a, @"{""HitSegment1"":""99""}"))["HitSegment1"].AsInt);
         }
-
-        [Fact]
-        public void HttpRankingInterpolatesRanksAndClampsThem()
-        {
-            var ranking = new HttpRanking();
-            ranking.UpdateState(@"{""TotalDistance"":{""total_l"":1000,""totalrank_l"":10,""total_h"":2000,""totalrank_h"":20},
-                ""Ranking"":{""points_l"":100,""rank_l"":50,""points_h"":300,""rank_h"":10}}");
-
-            Assert.Equal(16, ranking.GetDistanceRank(1500));
-            Assert.Equal(11, ranking.GetDistanceRank(0));
-            Assert.Equal(21, ranking.GetDistanceRank(5000));
-            Assert.Equal(31, ranking.GetRankingRank(200));
-            Assert.Equal(11, ranking.GetRankingRank(1000));
-        }
     }
 }

@@ -9,7 +9,6 @@ public class GUIAdjuster : MonoBehaviour
 	public Camera m_camera;
 	public float m_Xviewport = 0.5f;
 	public float m_Yviewport = 0.5f;
-	public bool m_adjustX = true;
 	public bool m_adjustY = true;
 	public E_Pivot m_pivot = E_Pivot.Center;
 
@@ -39,6 +38,6 @@ public class GUIAdjuster : MonoBehaviour
 		}
 
 		Vector3 position = transform.position;
-		transform.position = new Vector3(m_adjustX ? target.x : position.x, m_adjustY ? target.y : position.y, position.z);
+		transform.position = new Vector3(target.x, m_adjustY ? target.y : position.y, position.z);
 	}
 }

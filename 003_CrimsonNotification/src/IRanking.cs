@@ -1,7 +1,7 @@
 public interface IRanking
 {
     bool p_IsAuthenticated { get; }
-    bool p_WasLoggedIn { get; set; }
+    bool p_WasLoggedIn { get; }
     void Init(LeaderboardCfg[] leaderboardsCfg, AchievementsCfg[] achievementsCfg, AchivementReveal[] hiddenAchievements);
     void Login();
     RankingData? GetRankingData(RCLeaderboard leaderboard);

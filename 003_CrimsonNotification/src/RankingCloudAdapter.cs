@@ -43,8 +43,8 @@ public class RankingCloudAdapter : SingletonPerScene<RankingCloudAdapter> {
 	private volatile bool m_workerRunning;
 
 	/// <summary>
-	/// The Google Play ranking and save components are added to this GameObject so their
-	/// SendMessage calls reach the handlers here.
+	/// The ranking and save components (IOSGameCenter and IOSSaveGame) are added to this
+	/// GameObject so their SendMessage calls reach the handlers here.
 	/// </summary>
 	void Awake () {
 		base.Awake ();
@@ -55,7 +55,8 @@ public class RankingCloudAdapter : SingletonPerScene<RankingCloudAdapter> {
 	}
 
 	/// <summary>
-	/// Runs after every Awake, so the components exist. It is fed the Android configs.
+	/// Runs after every Awake, so the components exist. The ranking component is fed the
+	/// Android configs.
 	/// </summary>
 	void Start () {
 		p_rankingInstance.Init (m_ANDROIDLeaderboardCfg, m_ANDROIDAchievementsCfg, m_hiddenAchievements);

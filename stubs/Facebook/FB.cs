@@ -14,7 +14,6 @@ namespace Facebook
 public class FBResult
 {
     public string Error { get; internal set; }
-    public string Text { get; internal set; } = "";
 }
 
 public static class FB

@@ -2,16 +2,6 @@
 // be had here. LoadAd raises OnAdLoaded; Show raises OnAdOpening, then OnAdClosed.
 using System;
 
-namespace GoogleMobileAds
-{
-    /// <summary>For tests alone: the next LoadAd of any ad fails.</summary>
-    public static class TestSwitch
-    {
-        public static bool FailNextLoad;
-        internal static bool Take() { bool f = FailNextLoad; FailNextLoad = false; return f; }
-    }
-}
-
 namespace GoogleMobileAds.Api
 {
     public class AdRequest
@@ -45,7 +35,6 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            if (TestSwitch.Take()) { OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" }); return; }
             m_loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
@@ -59,11 +48,9 @@ namespace GoogleMobileAds.Api
 
     public class BannerView : AdBase
     {
-        /// <summary>Whether the banner shows, for the host and tests.</summary>
-        public bool Showing { get; private set; }
         public BannerView(string adUnitId, AdSize size, AdPosition position) { }
-        public void Show() => Showing = true;
-        public void Hide() => Showing = false;
+        public void Show() { }
+        public void Hide() { }
     }
 
     public class InterstitialAd : AdBase

@@ -72,14 +72,8 @@ namespace Heyzap
     public static class HZBannerAd
     {
         static AdDisplayListener s_listener;
-        /// <summary>Whether the banner shows, for the host and tests.</summary>
-        public static bool Showing { get; private set; }
         public static void SetDisplayListener(AdDisplayListener listener) => s_listener = listener;
-        public static void ShowWithOptions(HZBannerShowOptions options)
-        {
-            Showing = true;
-            s_listener?.Invoke("loaded", "");
-        }
-        public static void Hide() => Showing = false;
+        public static void ShowWithOptions(HZBannerShowOptions options) => s_listener?.Invoke("loaded", "");
+        public static void Hide() { }
     }
 }

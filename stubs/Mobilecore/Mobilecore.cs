@@ -1,6 +1,5 @@
 // Stand-in for the Mobilecore ad network's Unity plugin (UnityAndroid): an ad service that cannot
-// be had here. It keeps what it is asked; nothing is ready or showing, and OnBackPressed is false.
-using System.Collections.Generic;
+// be had here. It logs what it is asked; nothing is ready or showing, and OnBackPressed is false.
 using UnityEngine;
 
 namespace UnityAndroid
@@ -21,19 +20,15 @@ namespace UnityAndroid
 
     public class MobilecoreUserProperties
     {
-        public int m_minAge, m_maxAge;
-        public MobilecoreGender m_gender;
-        public void setAgeRange(int min, int max) { m_minAge = min; m_maxAge = max; }
-        public void setGender(MobilecoreGender gender) { m_gender = gender; }
+        public void setAgeRange(int min, int max) { }
+        public void setGender(MobilecoreGender gender) { }
     }
 
     public class MobilecoreAndroid
     {
-        /// <summary>The calls made, in order, for the host and tests.</summary>
-        public readonly List<string> Requests = new List<string>();
         public MobilecoreAndroid(string devHash, int logLevel, GameObject listener, MobilecoreUserProperties properties, string[] adUnits) =>
             Ask("init " + string.Join(",", adUnits));
-        void Ask(string what) { Requests.Add(what); Debug.Log("Mobilecore: " + what); }
+        void Ask(string what) => Debug.Log("Mobilecore: " + what);
         public void SetAdUnitEventListener() => Ask("SetAdUnitEventListener");
         public void ShowInterstitial() => Ask("ShowInterstitial");
         public void DirectToMarket() => Ask("DirectToMarket");

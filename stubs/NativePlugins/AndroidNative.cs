@@ -34,13 +34,10 @@ public class AndroidNotificationBuilder
     public string Title { get; }
     public string Message { get; }
     public int Time { get; }
-    public bool ShowInForeground { get; private set; }
-    public string IconName { get; private set; }
-    public string LargeIcon { get; private set; }
     public AndroidNotificationBuilder(int id, string title, string message, int time) { Id = id; Title = title; Message = message; Time = time; }
-    public void ShowIfAppIsForeground(bool show) => ShowInForeground = show;
-    public void SetIconName(string name) => IconName = name;
-    public void SetLargeIcon(string name) => LargeIcon = name;
+    public void ShowIfAppIsForeground(bool show) { }
+    public void SetIconName(string name) { }
+    public void SetLargeIcon(string name) { }
 }
 
 public class AndroidNotificationManager : SA_Singleton<AndroidNotificationManager>
@@ -73,7 +70,6 @@ public static class AndroidSocialGate
 
 public class AN_PackageCheckResult
 {
-    public string packageName;
     public bool IsSucceeded;
 }
 
@@ -83,5 +79,5 @@ public class AndroidNativeUtility : SA_Singleton<AndroidNativeUtility>
 
     /// <summary>No device here: no package is installed.</summary>
     public void CheckIsPackageInstalled(string packageName) =>
-        OnPackageCheckResult?.Invoke(new AN_PackageCheckResult { packageName = packageName, IsSucceeded = false });
+        OnPackageCheckResult?.Invoke(new AN_PackageCheckResult { IsSucceeded = false });
 }

@@ -56,8 +56,7 @@ namespace PlayFab
             var files = Directory.Exists(root) ? Directory.GetFiles(root, "*", SearchOption.AllDirectories).OrderBy(f => f).ToList() : new List<string>();
             resultCallback(new GetContentListResult
             {
-                Contents = files.Select(f => new ContentInfo { Key = Path.GetRelativePath(root, f).Replace('\\', '/'), Size = (uint)new FileInfo(f).Length }).ToList(),
-                ItemCount = files.Count
+                Contents = files.Select(f => new ContentInfo { Key = Path.GetRelativePath(root, f).Replace('\\', '/') }).ToList(),
             });
         }
     }
@@ -84,6 +83,6 @@ namespace PlayFab.ClientModels
 namespace PlayFab.AdminModels
 {
     public class GetContentListRequest { }
-    public class ContentInfo { public string Key; public uint Size; }
-    public class GetContentListResult { public List<ContentInfo> Contents; public int ItemCount; }
+    public class ContentInfo { public string Key; }
+    public class GetContentListResult { public List<ContentInfo> Contents; }
 }

@@ -81,11 +81,6 @@ namespace SimpleJSON
             get => m_dict.TryGetValue(key, out var n) ? n : new JSONMissing();
             set => m_dict[key] = value;
         }
-        public override JSONNode this[int index]
-        {
-            get => index >= 0 && index < m_dict.Count ? m_dict.Values.ElementAt(index) : new JSONMissing();
-            set => m_dict[m_dict.Keys.ElementAt(index)] = value;
-        }
         /// <summary>A class reads as its JSON text, so that it can be handed on as a string.</summary>
         public override string Value { get => ToString(); set { } }
         public override int Count => m_dict.Count;
@@ -135,8 +130,6 @@ namespace SimpleJSON
         string m_data;
         public JSONData(string value) { m_data = value; }
         public JSONData(int value) { m_data = value.ToString(CultureInfo.InvariantCulture); }
-        public JSONData(float value) { m_data = value.ToString(CultureInfo.InvariantCulture); }
-        public JSONData(bool value) { m_data = value ? "true" : "false"; }
         public override string Value { get => m_data; set => m_data = value; }
         internal override void Write(StringBuilder sb) => Quote(sb, m_data);
     }

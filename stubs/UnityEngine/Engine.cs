@@ -501,7 +501,6 @@ namespace UnityEngine
     {
         internal bool m_done;
         public bool isDone => m_done;
-        public float progress => m_done ? 1f : 0.9f;
         public bool allowSceneActivation { get; set; } = true;
     }
 

@@ -69,11 +69,9 @@ namespace UnityEngine
             foreach (var c in components) AddComponent(c);
         }
 
-        public GameObject gameObject => this;
         public Transform transform => (Transform)m_components[0];
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => !m_destroyed && m_activeSelf && (transform.parent == null ? !m_prefab : transform.parent.gameObject.activeInHierarchy);
-        internal string SceneName => transform.root.gameObject.m_scene;
 
         public void SetActive(bool value)
         {
@@ -118,9 +116,6 @@ namespace UnityEngine
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + method + " has no receiver!");
         }
-
-        public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
-        public void BroadcastMessage(string method, SendMessageOptions options) => BroadcastMessage(method, null, options);
 
         public static GameObject Find(string name) => Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
@@ -184,11 +179,9 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.m_methodName == methodName);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.m_routines.Count > 0 && c.m_routines[0] == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
-        public void CancelInvoke() => Engine.Invokes.RemoveAll(i => i.m_owner == this);
         public void CancelInvoke(string methodName) => Engine.Invokes.RemoveAll(i => i.m_owner == this && i.m_method == methodName);
         public bool IsInvoking(string methodName) => Engine.Invokes.Any(i => i.m_owner == this && i.m_method == methodName);
 
@@ -265,20 +258,11 @@ namespace UnityEngine
             set => m_localRotation = m_parent == null ? value : Quaternion.From(System.Numerics.Quaternion.Inverse(m_parent.rotation.N) * value.N);
         }
         public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
-        public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p) => Vector3.From(System.Numerics.Vector3.Transform(p.N, WorldMatrix));
         public Vector3 InverseTransformPoint(Vector3 p) => Vector3.From(System.Numerics.Vector3.Transform(p.N, InverseWorld));
         public void Translate(Vector3 v, Space space = Space.Self) => position += space == Space.Self ? rotation * v : v;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-        public void Rotate(Vector3 euler, Space space = Space.Self)
-        {
-            var q = Quaternion.Euler(euler);
-            if (space == Space.Self) m_localRotation = m_localRotation * q; else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
         public new T GetComponentInChildren<T>()
         {

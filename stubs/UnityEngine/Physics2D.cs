@@ -94,8 +94,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public Transform transform => collider?.transform;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
@@ -133,10 +131,8 @@ namespace UnityEngine
         {
             var hit = AllColliders().Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && c.OverlapPoint(origin))
                 .OrderBy(c => c.transform.position.z).FirstOrDefault();
-            return new RaycastHit2D { collider = hit, point = origin };
+            return new RaycastHit2D { collider = hit };
         }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) => Raycast(point, Vector2.zero, 0f, layerMask).collider;
 
         internal static void Reset() { s_touching.Clear(); s_ignoredLayers.Clear(); }
 

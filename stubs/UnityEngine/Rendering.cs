@@ -34,12 +34,11 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture?.name };
+            new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture?.name };
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
     }
 
@@ -110,14 +109,11 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public new Bounds bounds => sprite == null ? new Bounds(transform.position, Vector3.zero)
-            : new Bounds(transform.position, Vector3.Scale(sprite.bounds.size, transform.lossyScale));
     }
 
     public class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
     }
 
     public class ParticleSystem : Component
@@ -127,13 +123,9 @@ namespace UnityEngine
         public int particleCount => m_playing ? 1 : 0;
         public void Play() => m_playing = true;
         public void Stop() => m_playing = false;
-        public void Pause() => m_playing = false;
-        public void Clear() { }
         public int GetParticles(Particle[] particles) => Math.Min(particles.Length, particleCount);
         public void SetParticles(Particle[] particles, int size) { }
-        public MainModule main => new MainModule();
         public struct Particle { public Vector3 velocity; }
-        public struct MainModule { }
     }
 
     public class AudioClip : Object { }
@@ -155,15 +147,11 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public AnimationClip clip;
         bool m_playing;
         public bool isPlaying => m_playing;
         public bool Play() { m_playing = true; return true; }
-        public bool Play(string name) => Play();
         public void Stop() => m_playing = false;
     }
-
-    public class AnimationClip : Object { }
 
     public class AnimationCurve
     {
@@ -210,13 +198,11 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public Shader m_replacementShader;
-        public void SetReplacementShader(Shader shader, string replacementTag) => m_replacementShader = shader;
+        public void SetReplacementShader(Shader shader, string replacementTag) { }
         /// <summary>Nothing is drawn.</summary>
         public void RenderWithShader(Shader shader, string replacementTag) { }
         public float orthographicSize = 5f;
         public int cullingMask = -1;
-        public float depth;
         public Rect rect = new Rect(0, 0, 1, 1);
         public float aspect => (float)Screen.width / Screen.height;
 

@@ -52,13 +52,11 @@ namespace UnityEngine
     }
 
     public enum SystemLanguage { Chinese, English, French, German, Korean, Polish, Spanish, Unknown }
-    public enum RuntimePlatform { Android, IPhonePlayer }
 
     public static class Application
     {
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "game-data");
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate { get; set; } = -1;
         /// <summary>The URLs opened, for the host and tests.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
@@ -148,7 +146,6 @@ namespace UnityEngine
         /// <summary>The game's Resources folder, beside the program.</summary>
         public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        public static Object Load(string path) => Load(path, typeof(TextAsset));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path, Type type)
         {
@@ -178,11 +175,9 @@ namespace UnityEngine
     {
         static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task<byte[]> m_task;
-        public string url { get; }
         public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             m_task = Fetch(url, form);
             // The host's frames are faster than a network: a request gets its answer within its frame.
             try { m_task.Wait(TimeSpan.FromSeconds(10)); } catch (AggregateException) { }
@@ -198,11 +193,10 @@ namespace UnityEngine
         }
         public bool isDone => m_task.IsCompleted;
         public override bool keepWaiting => !isDone;
-        public string error => m_task.IsFaulted ? m_task.Exception.InnerException.Message : m_task.IsCompleted ? null : null;
+        public string error => m_task.IsFaulted ? m_task.Exception.InnerException.Message : null;
         public byte[] bytes => m_task.IsCompletedSuccessfully ? m_task.Result : new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public int bytesDownloaded => bytes.Length;
-        public float progress => isDone ? 1f : 0f;
         public void Dispose() { }
     }
 

@@ -38,11 +38,7 @@ public class IronSourceEvents : MonoBehaviour
     public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
     public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
 
-    internal static void InterstitialReady(bool ready)
-    {
-        if (ready) onInterstitialAdReadyEvent?.Invoke();
-        else onInterstitialAdLoadFailedEvent?.Invoke(new IronSourceError(509, "No ads to show"));
-    }
+    internal static void InterstitialReady() => onInterstitialAdReadyEvent?.Invoke();
     internal static void InterstitialShown()
     {
         onInterstitialAdOpenedEvent?.Invoke();
@@ -50,7 +46,7 @@ public class IronSourceEvents : MonoBehaviour
         onInterstitialAdClosedEvent?.Invoke();
     }
     internal static void InterstitialShowFailed() => onInterstitialAdShowFailedEvent?.Invoke(new IronSourceError(509, "No ads to show"));
-    internal static void VideoAvailability(bool available) => onRewardedVideoAvailabilityChangedEvent?.Invoke(available);
+    internal static void VideoAvailable() => onRewardedVideoAvailabilityChangedEvent?.Invoke(true);
     internal static void VideoShown()
     {
         onRewardedVideoAdOpenedEvent?.Invoke();
@@ -65,25 +61,22 @@ public class IronSource
     public static IronSource Agent { get; private set; } = new IronSource();
     static IronSource() => Engine.ResetHooks += () => Agent = new IronSource();
     bool m_interstitialReady, m_videoAvailable;
-    /// <summary>For tests alone: the next load fails.</summary>
-    public bool FailNextLoad;
 
     public void init(string appKey, params string[] adUnits)
     {
         Debug.Log("ironSource: init " + string.Join(",", adUnits));
-        if (Array.IndexOf(adUnits, IronSourceAdUnits.REWARDED_VIDEO) >= 0) SetVideo(!TakeFailure());
+        if (Array.IndexOf(adUnits, IronSourceAdUnits.REWARDED_VIDEO) >= 0) SetVideoAvailable();
     }
     public void validateIntegration() => Debug.Log("ironSource: integration valid");
     public void onApplicationPause(bool isPaused) { }
 
-    bool TakeFailure() { bool f = FailNextLoad; FailNextLoad = false; return f; }
-    void SetVideo(bool available) { m_videoAvailable = available; IronSourceEvents.VideoAvailability(available); }
+    void SetVideoAvailable() { m_videoAvailable = true; IronSourceEvents.VideoAvailable(); }
 
     public bool isInterstitialReady() => m_interstitialReady;
     public void loadInterstitial()
     {
-        m_interstitialReady = !TakeFailure();
-        IronSourceEvents.InterstitialReady(m_interstitialReady);
+        m_interstitialReady = true;
+        IronSourceEvents.InterstitialReady();
     }
     public void showInterstitial()
     {
@@ -98,6 +91,6 @@ public class IronSource
         if (!m_videoAvailable) { IronSourceEvents.VideoShowFailed(); return; }
         IronSourceEvents.VideoShown();
         // Another video is ready at once, as the network preloads the next one.
-        SetVideo(true);
+        SetVideoAvailable();
     }
 }
