@@ -9,7 +9,6 @@ using UnityEngine;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public delegate void DOSetter<in T>(T value);
     public enum Ease { Unset, Linear, OutQuad, InExpo, OutExpo, OutCubic, InOutCubic, InElastic, InOutBounce }
     public enum LoopType { Restart, Yoyo }
     public enum LogBehaviour { Default, Verbose, ErrorsOnly }
@@ -61,7 +60,6 @@ namespace DG.Tweening
             return GoTo(m_elapsed);
         }
 
-        public void Kill(bool complete = false) => DOTween.KillTween(this, complete);
     }
 
     public sealed class Tweener : Tween
@@ -122,10 +120,6 @@ namespace DG.Tweening
         internal static void Detach(Tween t) => s_tweens.Remove(t);
 
         public static Sequence Sequence() => Add(new Sequence());
-
-        /// <summary>A tween of a plain float from start to end, handed to the setter.</summary>
-        public static Tweener To(DOSetter<float> setter, float startValue, float endValue, float duration) =>
-            Add(new Tweener(duration, null, (f, loop) => setter(startValue + (endValue - startValue) * f)));
 
         /// <summary>Kills every running tween whose id equals the given one.</summary>
         public static int Kill(object id, bool complete = false)
