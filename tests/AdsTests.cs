@@ -40,6 +40,8 @@ namespace Tests
             m_driver.Wait(0.5f);
             Assert.Equal(E_GameState.Resurrect, State);
             Assert.NotNull(Active("ContinueScreen"));
+            var background = Active("Background").GetComponent<Renderer>();
+            Color gameOverColor = background.material.GetColor("_ColorUp");
 
             m_driver.Tap("Continue");
             m_driver.Wait(2f);
@@ -50,6 +52,11 @@ namespace Tests
             m_driver.Wait(0.3f);
             Assert.Equal(E_GameState.Gameplay, State);
             Assert.True(StatsManager.Instance.Score > 0);
+
+            // The next loss shows the game-over background as the first one did.
+            DragBy(250, 0);
+            m_driver.Wait(0.5f);
+            Assert.Equal(gameOverColor, background.material.GetColor("_ColorUp"));
         }
 
         [Fact]

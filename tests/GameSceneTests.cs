@@ -60,10 +60,11 @@ namespace Tests
         [Fact]
         public void DraggingUpScrollsSpawnsAndScores()
         {
-            PlayerPrefsX.SetIntArray("_historyScores", new[] { 12 });
-            PlayerPrefsX.SetStringArray("_historyTimes", new[] { "0" });
+            PlayerPrefsX.SetIntArray("_historyScores", new[] { 12, 14, 16, 20 });
+            PlayerPrefsX.SetStringArray("_historyTimes", new[] { "0", "0", "0", "0" });
             PlayerPrefs.Save();
-            StartPlaying();
+            // More weights than eligible segments, summing to less than a roll can reach.
+            StartPlaying(() => GameObject.FindWithTag("Tiles").GetComponent<TilesManager>().m_lastestTilesProb = new[] { 0.1f, 0.1f, 0.1f });
             // The segments come in random order: the dot is kept alive on its way, as DebugMode's god mode does.
             CharacterDot.Instance.m_godMode = true;
             var tiles = GameObject.Find("ActiveTiles").transform;
@@ -82,21 +83,30 @@ namespace Tests
             Assert.Equal(1f + score / 500f, Time.timeScale, 3);
             Assert.DoesNotContain(first, tiles.Cast<Transform>());
             Assert.Equal(4, tiles.childCount);
-            Assert.Contains(GameObject.Find("Markers").transform.Cast<Transform>(), m => m.GetComponent<TextMesh>().text == "12");
+            // A past score within 5 of a placed marker gets none of its own.
+            Assert.Equal(new[] { "12", "14", "20" }, GameObject.Find("Markers").transform.Cast<Transform>().Select(m => m.GetComponent<TextMesh>().text).OrderBy(s => s));
+            Assert.False(Logged("Exception: "));
         }
 
         [Fact]
         public void ReleasingPausesAndTouchingAgainResumes()
         {
-            StartPlaying();
+            // A quick first touch: the dot's circle hides before its first show delay has run out.
+            Start();
+            m_driver.Wait(0.2f);
+            m_driver.Tap("Accept");
+            m_driver.Wait(0.6f);
             PressDot();
             DragBy(0, 100);
             Assert.False(GameObject.Find("PausedLabel") != null);
+            m_driver.Wait(0.8f);
+            Assert.Null(GameObject.Find("CircleTween"));
 
             m_driver.Release(Input.mousePosition.x, Input.mousePosition.y);
             m_driver.Wait(0.5f);
             Assert.Equal(E_GameState.Pause, State);
             Assert.NotNull(GameObject.Find("PausedLabel"));
+            Assert.True(GameObject.Find("CircleTween").GetComponent<Renderer>().enabled);
 
             PressDot();
             m_driver.Wait(0.2f);

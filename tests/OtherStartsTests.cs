@@ -22,7 +22,7 @@ namespace Tests
             var proxy = new TcpListener(IPAddress.Loopback, 0);
             proxy.Start();
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
-            string country = "JP";
+            string body = "{\"country_code\":\"JP\"}";
             Task.Run(async () =>
             {
                 while (true)
@@ -31,7 +31,6 @@ namespace Tests
                     var stream = client.GetStream();
                     var reader = new StreamReader(stream);
                     while (!string.IsNullOrEmpty(await reader.ReadLineAsync())) { }
-                    string body = "{\"country_code\":\"" + country + "\"}";
                     await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body));
                 }
             });
@@ -44,11 +43,17 @@ namespace Tests
                 Assert.Equal("GameScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 
                 // A country of InteractiveAdCountries opens the interactive ad instead.
-                country = "PL";
+                body = "{\"country_code\":\"PL\"}";
                 Start("Loading");
                 m_driver.Wait(1f);
                 Assert.Null(GameObject.Find("Loading"));
                 Assert.Equal("InteractiveAd", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+
+                // An answer that is no JSON counts as a country without the ad.
+                body = "<html>Service Unavailable</html>";
+                Start("Loading");
+                m_driver.Wait(1f);
+                Assert.Equal("GameScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             }
             finally { proxy.Stop(); }
         }

@@ -97,6 +97,14 @@ namespace Tests
             Assert.False(File.Exists(Path.Combine(m_dataPath, "RacerIcon.png")));
             Assert.False(playFab.IsAllDownload());
             Assert.True(Logged("Warning: "));
+
+            // The next start gets what is still missing.
+            File.Copy(Path.Combine(m_dataPath, "RacerFullScreen.png"), Path.Combine(server, "content", "CustomAds", "RacerIcon.png"));
+            Restart();
+            m_driver.Wait(0.2f);
+            Object.FindObjectOfType<PlayFabManager>().LoadContent();
+            m_driver.Wait(1f);
+            Assert.True(File.Exists(Path.Combine(m_dataPath, "RacerIcon.png")));
         }
     }
 }

@@ -106,6 +106,17 @@ namespace Tests
             m_driver.Pause(false);
             m_driver.Wait(1f);
             Assert.False(AdsHeldBack);
+
+            // A share button hidden and shown again shakes with one sequence, as before.
+            var twitter = GameObject.Find("Twitter");
+            int tweens = DG.Tweening.DOTween.TotalPlayingTweens();
+            for (int i = 0; i < 2; i++)
+            {
+                twitter.SetActive(false);
+                twitter.SetActive(true);
+                m_driver.Wait(2.5f);
+            }
+            Assert.Equal(tweens, DG.Tweening.DOTween.TotalPlayingTweens());
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using CrimsonNotification.Internal;
 using SimpleJSON;
@@ -39,9 +40,13 @@ namespace Tests
         public void ExternalDataParserTakesTheCountryEntryFirstAndDropsBadPairs()
         {
             var game = new GameObject("notifications").AddComponent<LocalNotificationFTL2>();
+            // On a device whose decimal separator is a comma.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
             var parser = new ExternalDataParser("fr", NotificationJson, "n1-1;n2-0.5;n3-2;n2-x;broken", game);
 
             var list = parser.GetNotificationList();
+            CultureInfo.CurrentCulture = culture;
             Assert.Equal(2, list.Count);
             Assert.Equal(("T1 fr", "Meilleur", 86400, true), (list[0].title, list[0].message, list[0].time, list[0].useSound));
             Assert.Equal(("T2", 43200, false), (list[1].title, list[1].time, list[1].useSound));

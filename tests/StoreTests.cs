@@ -66,6 +66,11 @@ namespace Tests
             m_driver.Wait(0.2f);
             Assert.Equal(1, RemoveAdsOwned);
             Assert.Null(GameObject.Find("RemoveAds"));
+
+            // A second manager is destroyed at once and leaves the first one in place.
+            new GameObject("ProductManager").AddComponent<ProductManager>();
+            m_driver.Wait(0.1f);
+            Assert.Equal(1, RemoveAdsOwned);
         }
     }
 }

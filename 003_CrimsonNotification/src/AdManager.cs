@@ -99,14 +99,14 @@ public class AdManager : Singleton<AdManager>
 	{
 		if (!PlayerPrefs.HasKey ("_lastQuitTime")) {
 			PlayerPrefs.SetString ("_lastQuitTime", DateTime.UtcNow.Ticks.ToString ());
-			m_adsInterface.ShowAdAndQuit();
+			m_adsInterface.ApplicationQuitRequest();
 		} else {
 			long temp2 = long.Parse (PlayerPrefs.GetString ("_lastQuitTime", "0"));
 			TimeSpan timeSpan3 = new TimeSpan (DateTime.UtcNow.Ticks - temp2);
 
 			if (timeSpan3.TotalSeconds > 60 || m_showAlways) {
 				PlayerPrefs.SetString ("_lastQuitTime", DateTime.UtcNow.Ticks.ToString ());
-				m_adsInterface.ShowAdAndQuit();
+				m_adsInterface.ApplicationQuitRequest();
 			} else {
 				Application.Quit ();
 			}

@@ -99,7 +99,7 @@ public class AdMobAndroidManager : MonoBehaviour, IAdEvents
     {
     }
 
-    public void ShowAdAndQuit()
+    public void ApplicationQuitRequest()
     {
     }
 

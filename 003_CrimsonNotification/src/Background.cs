@@ -232,7 +232,7 @@ public class Background : MonoBehaviour
   {
     yield return new WaitForSeconds(delay);
 
-    renderer.material = source;
+    renderer.material = new Material(source);
 
     float t = 0f;
     while (t <= 1f)

@@ -297,6 +297,7 @@ public class CharacterDot : SingletonPerScene<CharacterDot>
 
         for (float offset = 0.6f; offset >= 0.1f; offset -= 0.1f)
         {
+            spawnPosition = cam.ViewportToWorldPoint(Vector3.one * 0.5f);
             bool radialMovement = true;
             while (spawnPosition.y > downLeftCameraPoint.y)
             {

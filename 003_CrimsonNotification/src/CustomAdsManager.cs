@@ -87,6 +87,7 @@ public class CustomAdsManager : MonoBehaviour {
 
         if (gameInfoString != string.Empty)
         {
+            gamesInfo.Clear();
             JSONArray j = (JSONArray)JSONNode.Parse(PlayerPrefs.GetString("GAMES_INFO_JSON_STRING", string.Empty));
             for (int i = 0; i < j.Count; i++)
             {

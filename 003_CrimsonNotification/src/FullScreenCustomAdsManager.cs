@@ -22,6 +22,12 @@ public class FullScreenCustomAdsManager : MonoBehaviour
         GameManager.OnOpenCustomAds += new Action(StartGameOrStore);
     }
 
+    private void OnDestroy()
+    {
+        GameManager.OnCloseFullScreen -= new Action(OnCloseAdsClick);
+        GameManager.OnOpenCustomAds -= new Action(StartGameOrStore);
+    }
+
     public void LoadFullScreenAds()
     {
         customAdsManager = FindObjectOfType<CustomAdsManager>();
@@ -43,7 +49,7 @@ public class FullScreenCustomAdsManager : MonoBehaviour
         {
             InputManager.OnEscapePressed += new Action(OnCloseAdsClick);
 
-            var path = Application.persistentDataPath + customAdsManager.contentList.Find(item => item.Key.Contains(customAdsManager.FullScreenAdsGameName) && item.Key.Contains("FullScreen")).Key.Substring(customAdsManager.contentList.Find(item => item.Key.Contains(customAdsManager.FullScreenAdsGameName)).Key.IndexOf('/'));
+            var path = Application.persistentDataPath + customAdsManager.contentList.Find(item => item.Key.Contains(customAdsManager.FullScreenAdsGameName) && item.Key.Contains("FullScreen")).Key.Substring(customAdsManager.contentList.Find(item => item.Key.Contains(customAdsManager.FullScreenAdsGameName) && item.Key.Contains("FullScreen")).Key.IndexOf('/'));
 
             Texture2D tex = new Texture2D(4, 4, TextureFormat.RGB24, false);
             tex.LoadImage(File.ReadAllBytes(path));
@@ -76,6 +82,7 @@ public class FullScreenCustomAdsManager : MonoBehaviour
         }
         catch (Exception)
         {
+            InputManager.OnEscapePressed -= new Action(OnCloseAdsClick);
             FindObjectOfType<AdAdapter>().SubscribeEscape();
             gameObject.SetActive(false);
         }

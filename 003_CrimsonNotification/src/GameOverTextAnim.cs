@@ -118,15 +118,15 @@ public class GameOverTextAnim : Effects
 	{
 		string suffix = string.Empty;
 		double x = val;
-		if (val == 1)
+		if (val < 100000 && val % 10 == 1 && val % 100 != 11)
 		{
 			suffix = "st";
 		}
-		else if (val == 2)
+		else if (val < 100000 && val % 10 == 2 && val % 100 != 12)
 		{
 			suffix = "nd";
 		}
-		else if (val == 3)
+		else if (val < 100000 && val % 10 == 3 && val % 100 != 13)
 		{
 			suffix = "rd";
 		}

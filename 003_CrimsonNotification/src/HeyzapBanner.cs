@@ -29,7 +29,9 @@ public class HeyzapBanner : MonoBehaviour
         if (adState == "error")
         {
             perform_bannerError = true;
-            // Cleared at once in the listener, while it only becomes true in Update.
+            // Cleared at once in the listener, with any load still waiting for Update, while it
+            // only becomes true in Update.
+            perform_bannerLoaded = false;
             bannerLoaded = false;
         }
         if (adState == "click")

@@ -272,7 +272,7 @@ public class HeyzapRewardAd : MonoBehaviour, IRewardAd
         if (isRewarded && !notified)
         {
             notified = true;
-            GoogleAnalyticsV4.instance.LogEvent("MediationTest", "HeyzapReward", "Closed", 0);
+            GoogleAnalyticsV4.instance.LogEvent("MediationTest", "HeyzapReward", "Closed", isRewarded ? 1 : 0);
             SendMessage("UnityAdClosedCallback", true, SendMessageOptions.RequireReceiver);
         }
         else
@@ -293,7 +293,7 @@ public class HeyzapRewardAd : MonoBehaviour, IRewardAd
     {
         if (!notified)
         {
-            GoogleAnalyticsV4.instance.LogEvent("MediationTest", "HeyzapReward", "Closed", 0);
+            GoogleAnalyticsV4.instance.LogEvent("MediationTest", "HeyzapReward", "Closed", isRewarded ? 1 : 0);
             SendMessage("UnityAdClosedCallback", true, SendMessageOptions.RequireReceiver);
             notified = true;
         }

@@ -44,6 +44,7 @@ public class HttpRequest : MonoBehaviour
                 p_errorMessage = m_wwwRequest.error;
                 p_error = RequestError.OTHER;
                 p_loading = false;
+                m_wwwRequest.Dispose();
                 m_wwwRequest = null;
                 p_fileData = null;
                 OnRequestFinished();
@@ -52,6 +53,7 @@ public class HttpRequest : MonoBehaviour
             {
                 p_errorMessage = "REQUEST EMPTY RESPONSE";
                 p_loading = false;
+                m_wwwRequest.Dispose();
                 m_wwwRequest = null;
                 p_fileData = null;
                 p_error = RequestError.EMPTY_RESPONSE;
@@ -71,6 +73,7 @@ public class HttpRequest : MonoBehaviour
                     p_errorMessage = e.Message;
                     p_error = RequestError.OTHER;
                 }
+                m_wwwRequest.Dispose();
                 m_wwwRequest = null;
                 OnRequestFinished();
             }

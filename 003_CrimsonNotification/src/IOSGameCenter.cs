@@ -314,10 +314,10 @@ public class IOSGameCenter : MonoBehaviour, IRanking {
 
 	private void LoadLeaderboard (string leaderboardId) {
 		Debug.Log ("A11");
-		bestScoreLeaderboard = Social.CreateLeaderboard ();
-		bestScoreLeaderboard.id = leaderboardId;
-		bestScoreLeaderboard.LoadScores((success) => {
-			OnPlayerScoreUpdated(success, bestScoreLeaderboard);
+		ILeaderboard leaderboard = bestScoreLeaderboard = Social.CreateLeaderboard ();
+		leaderboard.id = leaderboardId;
+		leaderboard.LoadScores((success) => {
+			OnPlayerScoreUpdated(success, leaderboard);
 		});
 	}
 

@@ -10,6 +10,7 @@ public class InitialPinkShelterAnim : MonoBehaviour {
 	private float maxY;
 
 	void OnEnable () {
+		m_t = 0f;
 		minY = GetComponent<Renderer>().material.GetFloat("_MinY");
 		maxY = GetComponent<Renderer>().material.GetFloat("_MaxY");
 

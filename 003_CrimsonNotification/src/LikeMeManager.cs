@@ -19,6 +19,11 @@ public class LikeMeManager : MonoBehaviour
 		GameManager.OnLikeMeClosed += OnLikeMeClosed;
 	}
 
+	private void OnDisable()
+	{
+		GameManager.OnLikeMeClosed -= OnLikeMeClosed;
+	}
+
 	private void OnLikeMeClosed()
 	{
 		GameManager.OnLikeMeClosed -= OnLikeMeClosed;

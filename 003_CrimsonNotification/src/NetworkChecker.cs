@@ -29,7 +29,7 @@ public class NetworkChecker : SingletonPerScene<NetworkChecker>
 
 	private void Update()
 	{
-		m_cooldownTime -= Time.unscaledDeltaTime;
+		lock (this) m_cooldownTime -= Time.unscaledDeltaTime;
 
 		if (m_cooldownTime < 0)
 		{
@@ -62,7 +62,7 @@ public class NetworkChecker : SingletonPerScene<NetworkChecker>
                 webClient.Dispose();
             if (stream != null)
                 stream.Dispose();
-			m_cooldownTime = m_isConnectedToInternet ? COOLDOWN_CONFIRM_DURATION : COOLDOWN_DENY_DURATION;
+			lock (this) m_cooldownTime = m_isConnectedToInternet ? COOLDOWN_CONFIRM_DURATION : COOLDOWN_DENY_DURATION;
 		}
     }
 

@@ -18,7 +18,7 @@ public class ObstacleRotator : MonoBehaviour {
 		else if (m_direction == E_Direction.Right)
 			m_modifier = 1;
 		else
-			m_modifier = Mathf.Sign(System.Convert.ToSingle(new System.Random().NextDouble())-0.5f);
+			m_modifier = Mathf.Sign(Random.value-0.5f);
 	}
 
     private Vector2 m_startDiff;

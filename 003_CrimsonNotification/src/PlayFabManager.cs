@@ -127,6 +127,7 @@ public class PlayFabManager : MonoBehaviour
     {
         if (howManyLoad == imageQuantity)
         {
+            PlayerPrefs.SetString("PLAY_FAB_CONTENT_VERSION", PlayerPrefs.GetString("PLAY_FAB_VERSION", string.Empty));
             FindObjectOfType<CustomAdsManager>().LoadButtonAdsAfterDownload();
         }
     }
@@ -156,7 +157,6 @@ public class PlayFabManager : MonoBehaviour
     {
         if (PlayerPrefs.GetString("PLAY_FAB_CONTENT_VERSION", string.Empty) != PlayerPrefs.GetString("PLAY_FAB_VERSION", string.Empty))
         {
-            PlayerPrefs.SetString("PLAY_FAB_CONTENT_VERSION", PlayerPrefs.GetString("PLAY_FAB_VERSION", string.Empty));
             PlayerPrefs.SetString("PLAYFAB_JSON_STRING", SimpleJson.SerializeObject(result));
 
             imageQuantity = result.Contents.Count;

@@ -74,7 +74,8 @@ public class ProductManager : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		instance = null;
+		if (instance == this)
+			instance = null;
 	}
 
 	#endregion
@@ -283,7 +284,7 @@ public class ProductManager : MonoBehaviour {
 				{
 					p_info.cost = itemLeveled.costs[itemLeveled.Level + 1];
 				}
-				p_info.modifier = itemLeveled.costs[itemLeveled.Level];
+				p_info.modifier = itemLeveled.modifiers[itemLeveled.Level];
 				p_info.numberOfLevels = itemLeveled.numberOfLevels;
 				break;
 		}

@@ -34,7 +34,7 @@ public class RateMe : Singleton<RateMe>
 		TimeSpan lastAdsTime = new TimeSpan (now - lastDateAdded);
 
 		if (m_showAlways || lastTimeRateMePopup.TotalSeconds > oneDay && !PlayerPrefs.HasKey("_rated") &&
-		    installTime.TotalSeconds > oneHour && (m_minimumScores > scores || isNewSegmentUnlocked) && lastAdsTime.TotalSeconds > 120)
+		    installTime.TotalSeconds > oneHour && (m_minimumScores < scores || isNewSegmentUnlocked) && lastAdsTime.TotalSeconds > 120)
 		{
 			PlayerPrefs.SetString("_rateMeLastTime", DateTime.UtcNow.Ticks.ToString());
 			GameManager.Instance.RateMeClicked();

@@ -53,7 +53,7 @@ public class RewardLogic
     
     private bool UnlockNowCondition()
     {
-		float randValue = Convert.ToSingle(new System.Random().NextDouble());
+		float randValue = UnityEngine.Random.value;
         return (m_paramCustomizer.p_unlockNowProbability > randValue && 
 				!Mathf.Approximately(m_progressPercent,1) && 
 				(
@@ -66,7 +66,7 @@ public class RewardLogic
 
     private bool FastForwardCondition()
     {
-		float randValue = Convert.ToSingle(new System.Random().NextDouble());
+		float randValue = UnityEngine.Random.value;
 		Debug.Log("Random "+ randValue);
 		
         return (m_paramCustomizer.p_victoryRewardType == 1 &&

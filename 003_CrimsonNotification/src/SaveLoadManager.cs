@@ -173,13 +173,13 @@ public class SaveLoadManager : MonoBehaviour
 		if(snapBase["__CORRECTNESS"].AsInt != 123)
 		{
 			Debug.LogError("Problem with resolving conflicts with FIRST data,,,, :::FIRST:::::"+snapBaseData + "  ::::SECOND::::  "+snapSecondData);
-			return snapSecond;
+			return snapSecondData;
 		}
 
 		if(snapSecond["__CORRECTNESS"].AsInt != 123)
 		{
 			Debug.LogError("Problem with resolving conflicts with SECOND data,,,,, ::FIRST:::"+snapBaseData + "  ::::SECOND::::  "+snapSecondData);
-			return snapBase;
+			return snapBaseData;
 		}
 
 		foreach (E_TileId i in Enum.GetValues(typeof(E_TileId)))

@@ -20,7 +20,7 @@ public class Segment15TileRotator : MonoBehaviour {
         }
         else
         {
-			m_modifier = Mathf.Sign(Convert.ToSingle(new System.Random().NextDouble()) - 0.5f);
+			m_modifier = Mathf.Sign(UnityEngine.Random.value - 0.5f);
         }
     }
 

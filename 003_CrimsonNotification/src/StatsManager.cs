@@ -217,7 +217,7 @@ public class StatsManager : SingletonPerScene<StatsManager>
             {
                 bool overlap = false;
                 foreach (Transform v in currentMarkers)
-                    if (Mathf.Abs(v.position.y - m_historyScores[i]) > 5f)
+                    if (Mathf.Abs(v.position.y - m_historyScores[i]) < 5f)
                         overlap = true;
                 
                 if (overlap)

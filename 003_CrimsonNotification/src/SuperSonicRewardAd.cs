@@ -160,6 +160,7 @@ public class SuperSonicRewardAd : MonoBehaviour, IRewardAd
 
     void LoadAd()
     {
+        performLoadAdCor = null;
         IronSource.Agent.loadInterstitial();
     }
 

@@ -379,7 +379,7 @@ public class TilesManager : TilesUnlocker
 
 		private void SpawnRandomTile ()
 		{
-				float prob = System.Convert.ToSingle (new System.Random ().NextDouble ());
+				float prob = UnityEngine.Random.value;
 				var possible = new List<TileMap> ();
 				var remaining = new List<TileMap> ();
 				float probMax = 00f;
@@ -388,7 +388,8 @@ public class TilesManager : TilesUnlocker
 				// the top tile's base id is skipped, mirrored or not, so a segment never follows
 				// itself. The first m_lastestTilesProb.Length matches take those weights in order,
 				// and the rest go to a uniform fallback. With weights {0.3, 0.2}, a roll below 0.3
-				// picks the first candidate, below 0.5 the second, else a random remaining one.
+				// picks the first candidate, below 0.5 the second, else a random remaining one, or the first
+				// candidate when none remains.
 				for (int i = m_allTiles.Length - 1, j = 0; i >= 0; i--) {
 						E_TileId topTileId = (E_TileId)System.Enum.Parse (typeof(E_TileId), System.Enum.GetName (typeof(E_TileId), m_topTile.m_id).Replace ("_mirror", string.Empty));
 						E_TileId checkedTileId = (E_TileId)System.Enum.Parse (typeof(E_TileId), System.Enum.GetName (typeof(E_TileId), m_allTiles [i].m_tile.m_id).Replace ("_mirror", string.Empty));
@@ -408,7 +409,7 @@ public class TilesManager : TilesUnlocker
 				// With exactly two tiles, index 1 is always chosen.
 				if (m_allTiles.Length == 2) {
 						id = m_allTiles [1].m_tile.m_id;
-				} else if (prob < probMax) {
+				} else if (prob < probMax || remaining.Count == 0) {
 						id = possible.First ().m_tile.m_id;
 						float probIterator = 0;
 						for (int i = 0; i < possible.Count; i++) {
@@ -440,7 +441,7 @@ public class TilesManager : TilesUnlocker
 				} else {
 						// Mirroring has a 50% chance and only after the first two tiles. Without a
 						// mirror prototype GetUnusedTile uses the plain tile.
-						SpawnTile (id, System.Convert.ToSingle (new System.Random ().NextDouble ()) >= 0.5f && m_tilesSpawnedNow > 1);
+						SpawnTile (id, UnityEngine.Random.value >= 0.5f && m_tilesSpawnedNow > 1);
 				}
 		}
 	

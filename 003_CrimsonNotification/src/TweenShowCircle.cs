@@ -74,6 +74,7 @@ public class TweenShowCircle : TweenBase, ITweenEvent
         {
             base.transform.localScale = Vector3.one * this.m_startScale;
             yield return new WaitForSeconds(delay);
+            r.enabled = true;
         }
         show_circle();
     }

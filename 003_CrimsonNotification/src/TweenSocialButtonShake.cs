@@ -15,7 +15,7 @@ public class TweenSocialButtonShake : MonoBehaviour
 
     private void TweenAnimationLoop()
     {
-        Sequence sequence = TweenSettingsExtensions.SetLoops<Sequence>(DOTween.Sequence(), -1);
+        Sequence sequence = TweenSettingsExtensions.SetId<Sequence>(TweenSettingsExtensions.SetLoops<Sequence>(DOTween.Sequence(), -1), this);
         TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, m_angle), motion_speed, RotateMode.Fast), Ease.Linear));
         TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, -m_angle), motion_speed * 1.5f, RotateMode.FastBeyond360), Ease.Linear));
         TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, m_angle), motion_speed, RotateMode.Fast), Ease.Linear));
@@ -28,5 +28,11 @@ public class TweenSocialButtonShake : MonoBehaviour
     public void OnEnable()
     {
         base.Invoke("TweenAnimationLoop", start_delay);
+    }
+
+    public void OnDisable()
+    {
+        base.CancelInvoke("TweenAnimationLoop");
+        DOTween.Kill(this);
     }
 }

@@ -36,7 +36,12 @@ public class UrlCountryChecker : MonoBehaviour {
 
     static Action<bool> ben;
 	void OnWWWLoaded(string text){
-		var json = JSON.Parse(text);
+		JSONNode json = null;
+		try { json = JSON.Parse(text); } catch (Exception) { }
+		if (json == null) {
+			OnCountryLoaded(false);
+			return;
+		}
 		JSONNode xx = json["country_code"];
 		country = xx.Value;
 		var adtmp = countries.Contains ("ALL")||countries.Find(item => item == country) != null;

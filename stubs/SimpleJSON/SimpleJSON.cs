@@ -81,8 +81,6 @@ namespace SimpleJSON
             get => m_dict.TryGetValue(key, out var n) ? n : new JSONMissing();
             set => m_dict[key] = value;
         }
-        /// <summary>A class reads as its JSON text, so that it can be handed on as a string.</summary>
-        public override string Value { get => ToString(); set { } }
         public override int Count => m_dict.Count;
         public override IEnumerable<string> Keys => m_dict.Keys;
         public override void Add(string key, JSONNode item) => m_dict[key] = item;
@@ -110,7 +108,6 @@ namespace SimpleJSON
             get => index >= 0 && index < m_list.Count ? m_list[index] : new JSONMissing();
             set => m_list[index] = value;
         }
-        public override string Value { get => ToString(); set { } }
         public override int Count => m_list.Count;
         public override void Add(string key, JSONNode item) => m_list.Add(item);
         internal override void Write(StringBuilder sb)

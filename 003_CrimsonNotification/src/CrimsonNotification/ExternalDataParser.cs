@@ -150,7 +150,7 @@ namespace CrimsonNotification
                 NotificationInfo outputInfo = new NotificationInfo();
                 //Time modifier is a string, which is a float in the end
                 float ret;
-                if (!float.TryParse(timeModifierString, out ret))
+                if (!float.TryParse(timeModifierString, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out ret))
                 {
                     UnityEngine.Debug.LogWarning("Cannot Parse float");
                     return null;
