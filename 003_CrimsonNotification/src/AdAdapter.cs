@@ -130,7 +130,7 @@ public class AdAdapter : MonoBehaviour
         // added.
         m_adsInterface = this.GetComponent(typeof(IAdEvents)) as IAdEvents;
         m_adsInterface.InitSdk();
-        m_rewardAd = this.gameObject.GetComponent<IRewardAd>() as IRewardAd;
+        m_rewardAd = this.gameObject.GetComponent<IRewardAd>();
         // Starting at the minimum lets the relative rule apply from the first loss. This overrides
         // the field's initial 5.
         m_gameCount = m_parameterCustomizer.p_minimumGamesCount;

@@ -16,7 +16,7 @@ public class AdMobManager : MonoBehaviour, IAdEvents
     {
         // m_adsObject exists only after InitSdk, so every other member must be called after it, or
         // it hits a null reference.
-        m_adsObject = this.gameObject.AddComponent<AdMobObject>() as AdMobObject;
+        m_adsObject = this.gameObject.AddComponent<AdMobObject>();
         m_adsObject.InitSdk(AD_BANNER_ID, AD_INTERSISTIAL_ID);
     }
     public void ApplicationQuitRequest()

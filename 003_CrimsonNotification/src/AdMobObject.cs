@@ -231,11 +231,11 @@ public class AdMobObject : MonoBehaviour
 
         // A smart-size banner anchored to the top of the screen.
         m_bannerView = new BannerView(AD_BANNER_ID, AdSize.SmartBanner, AdPosition.Top);
-        m_bannerView.OnAdLoaded += new EventHandler<EventArgs>(HandleAdLoaded);
-        m_bannerView.OnAdFailedToLoad += new EventHandler<AdFailedToLoadEventArgs>(HandleAdFailedToLoad);
-        m_bannerView.OnAdOpening += new EventHandler<EventArgs>(HandleAdOpened);
-        m_bannerView.OnAdClosed += new EventHandler<EventArgs>(HandleAdClosed);
-        m_bannerView.OnAdLeavingApplication += new EventHandler<EventArgs>(HandleAdLeftApplication);
+        m_bannerView.OnAdLoaded += HandleAdLoaded;
+        m_bannerView.OnAdFailedToLoad += HandleAdFailedToLoad;
+        m_bannerView.OnAdOpening += HandleAdOpened;
+        m_bannerView.OnAdClosed += HandleAdClosed;
+        m_bannerView.OnAdLeavingApplication += HandleAdLeftApplication;
         // Stays false until HandleAdLoaded fires for this new view.
         m_bannerLoaded = false;
     }

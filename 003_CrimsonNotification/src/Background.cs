@@ -140,8 +140,8 @@ public class Background : MonoBehaviour
     float accelMultiplX = 1f;
     float accelMultiplY = 4.5f;
 
-    accelMultiplX *= ((float)300 / (float)512);
-    accelMultiplY *= ((float)93 / (float)256);
+    accelMultiplX *= (300f / 512f);
+    accelMultiplY *= (93f / 256f);
 
     // store past values
     m_accelValXLagged = Mathf.Lerp(m_accelValXLagged, m_accelValX, Time.deltaTime * 5f);

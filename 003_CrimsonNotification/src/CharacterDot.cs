@@ -427,7 +427,7 @@ public class CharacterDot : SingletonPerScene<CharacterDot>
             tile = t.GetComponent<Tile>();
             t = t.transform.parent;
         }
-        base.Invoke("ModifyExplodingParticlesVelocity", .1f);
+        Invoke("ModifyExplodingParticlesVelocity", .1f);
 
         SingletonPerScene<GameManager>.Instance.HasLost();
 

@@ -15,14 +15,14 @@ public class FacebookTwitterManager : SingletonPerScene<FacebookTwitterManager> 
 
     void Awake() {
         base.Awake();
-        GameManager.OnGameOver += new Action(() =>
+        GameManager.OnGameOver += () =>
         {
             if(!m_fbInitialized) {
                 CallFBInit();
             }
 
             m_fbInitialized = true;
-        });
+        };
     }
 
     public void PostTwitter() {

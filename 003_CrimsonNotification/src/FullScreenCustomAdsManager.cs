@@ -18,14 +18,14 @@ public class FullScreenCustomAdsManager : MonoBehaviour
 
     private void Awake()
     {
-        GameManager.OnCloseFullScreen += new Action(OnCloseAdsClick);
-        GameManager.OnOpenCustomAds += new Action(StartGameOrStore);
+        GameManager.OnCloseFullScreen += OnCloseAdsClick;
+        GameManager.OnOpenCustomAds += StartGameOrStore;
     }
 
     private void OnDestroy()
     {
-        GameManager.OnCloseFullScreen -= new Action(OnCloseAdsClick);
-        GameManager.OnOpenCustomAds -= new Action(StartGameOrStore);
+        GameManager.OnCloseFullScreen -= OnCloseAdsClick;
+        GameManager.OnOpenCustomAds -= StartGameOrStore;
     }
 
     public void LoadFullScreenAds()
@@ -47,7 +47,7 @@ public class FullScreenCustomAdsManager : MonoBehaviour
     {
         try
         {
-            InputManager.OnEscapePressed += new Action(OnCloseAdsClick);
+            InputManager.OnEscapePressed += OnCloseAdsClick;
 
             var path = Application.persistentDataPath + customAdsManager.contentList.Find(item => item.Key.Contains(customAdsManager.FullScreenAdsGameName) && item.Key.Contains("FullScreen")).Key.Substring(customAdsManager.contentList.Find(item => item.Key.Contains(customAdsManager.FullScreenAdsGameName) && item.Key.Contains("FullScreen")).Key.IndexOf('/'));
 
@@ -82,7 +82,7 @@ public class FullScreenCustomAdsManager : MonoBehaviour
         }
         catch (Exception)
         {
-            InputManager.OnEscapePressed -= new Action(OnCloseAdsClick);
+            InputManager.OnEscapePressed -= OnCloseAdsClick;
             FindObjectOfType<AdAdapter>().SubscribeEscape();
             gameObject.SetActive(false);
         }
@@ -111,7 +111,7 @@ public class FullScreenCustomAdsManager : MonoBehaviour
 
     public static bool IsPortrait()
     {
-        return (float)Screen.height > (float)Screen.width;
+        return Screen.height > Screen.width;
     }
 
     public void StartGameOrStore()
@@ -146,7 +146,7 @@ public class FullScreenCustomAdsManager : MonoBehaviour
     {
         GoogleAnalyticsV4.instance.LogEvent("CrossPlatformAds", "FullScreenAdsClosed", this.customAdsManager.FullScreenAdsGameName + "-Closed", 1L);
         gameObject.SetActive(false);
-        InputManager.OnEscapePressed -= new Action(OnCloseAdsClick);
+        InputManager.OnEscapePressed -= OnCloseAdsClick;
         FindObjectOfType<AdAdapter>().SubscribeEscape();
         GameObject.FindWithTag("ScoreCamera").GetComponent<Camera>().enabled = true;
         foreach (Collider2D collider in SingletonPerScene<CharacterDot>.Instance.GetComponentsInChildren<Collider2D>(false))

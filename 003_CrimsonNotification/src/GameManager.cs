@@ -55,7 +55,7 @@ public class GameManager : SingletonPerScene<GameManager> {
         playFabIsInitialized = false;
         DG.Tweening.DOTween.Init(recycleAllByDefault: false, useSafeMode: true, logBehaviour: DG.Tweening.LogBehaviour.ErrorsOnly).SetCapacity (50, 20);
         m_inputManager = GetComponent<InputManager>();
-        Camera[] allCams = FindObjectsOfType<Camera>() as Camera[];
+        Camera[] allCams = FindObjectsOfType<Camera>();
 
         foreach(Camera c in allCams)
         {

@@ -131,7 +131,7 @@ public class HeyzapRewardAd : MonoBehaviour, IRewardAd
         float t = 0.0f;
         while (t < 1.0f)
         {
-            t += (float)Time.unscaledDeltaTime / duration;
+            t += Time.unscaledDeltaTime / duration;
             yield return 0;
         }
         func.Invoke();

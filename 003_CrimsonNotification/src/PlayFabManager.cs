@@ -49,7 +49,7 @@ public class PlayFabManager : MonoBehaviour
     public void LoadContent()
     {
         fileRequest = gameObject.AddComponent<HttpRequest>();
-        fileRequest.OnRequestFinished += new Action(SaveImageOnDisc);
+        fileRequest.OnRequestFinished += SaveImageOnDisc;
 
         contentIndex = 0;
         howManyLoad = 0;

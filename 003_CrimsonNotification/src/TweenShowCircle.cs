@@ -19,34 +19,34 @@ public class TweenShowCircle : TweenBase, ITweenEvent
     {
         if (pulse)
         {
-            TweenSettingsExtensions.SetId<Tweener>(TweenSettingsExtensions.SetLoops<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(pulse_strength, pulse_strength, pulse_strength), pulse_speed), -1, LoopType.Yoyo), "Circle1" + base.GetInstanceID());
+            transform.DOScale(new Vector3(pulse_strength, pulse_strength, pulse_strength), pulse_speed).SetLoops(-1, LoopType.Yoyo).SetId("Circle1" + GetInstanceID());
         }
     }
 
     private void show_circle()
     {
-        float num = Mathf.Min(show_size, base.transform.localScale.x + (show_size - normal_size) / 2f);
-        Sequence sequence = TweenSettingsExtensions.OnComplete<Sequence>(DOTween.Sequence(), new TweenCallback(pulsing));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(num, num, num), show_speed), Ease.OutCubic));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(normal_size, normal_size, normal_size), show_speed * 1.6f), Ease.InOutCubic));
-        TweenSettingsExtensions.SetId<Sequence>(sequence, "Circle" + base.GetInstanceID());
+        float overScale = Mathf.Min(show_size, transform.localScale.x + (show_size - normal_size) / 2f);
+        Sequence sequence = DOTween.Sequence().OnComplete(pulsing);
+        sequence.Append(transform.DOScale(new Vector3(overScale, overScale, overScale), show_speed).SetEase(Ease.OutCubic));
+        sequence.Append(transform.DOScale(new Vector3(normal_size, normal_size, normal_size), show_speed * 1.6f).SetEase(Ease.InOutCubic));
+        sequence.SetId("Circle" + GetInstanceID());
     }
 
     private void hide_circle(bool isStart)
     {
-        Sequence sequence = TweenSettingsExtensions.OnComplete<Sequence>(DOTween.Sequence(), new TweenCallback(OverScaleAchieved));
-        float num = Mathf.Min(base.transform.localScale.x + (show_size - normal_size) * 0.7f, show_size);
+        Sequence sequence = DOTween.Sequence().OnComplete(OverScaleAchieved);
+        float overScale = Mathf.Min(transform.localScale.x + (show_size - normal_size) * 0.7f, show_size);
         if (!isStart)
         {
-            TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(num, num, num), show_speed * 0.75f), Ease.OutCubic));
+            sequence.Append(transform.DOScale(new Vector3(overScale, overScale, overScale), show_speed * 0.75f).SetEase(Ease.OutCubic));
         }
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(targetOverScale, targetOverScale, targetOverScale), show_speed * 1.6f * 0.8f), Ease.InOutCubic));
-        TweenSettingsExtensions.SetId<Sequence>(sequence, "HideCircle" + base.GetInstanceID());
+        sequence.Append(transform.DOScale(new Vector3(targetOverScale, targetOverScale, targetOverScale), show_speed * 1.6f * 0.8f).SetEase(Ease.InOutCubic));
+        sequence.SetId("HideCircle" + GetInstanceID());
     }
 
     private void Start()
     {
-        this.PlayAnimFromBegin(this.show_delay);
+        PlayAnimFromBegin(show_delay);
     }
 
     public override void OnDisable()
@@ -57,22 +57,22 @@ public class TweenShowCircle : TweenBase, ITweenEvent
 
     private void PlayAnimFromBegin(float delay)
     {
-        base.StartCoroutine(this.PlayAnimFromBeginCor(delay));
+        StartCoroutine(PlayAnimFromBeginCor(delay));
     }
 
     private IEnumerator PlayAnimFromBeginCor(float delay)
     {
-        Renderer r = base.GetComponentInChildren<Renderer>();
+        Renderer r = GetComponentInChildren<Renderer>();
         if (r.enabled)
         {
             r.enabled = false;
-            base.transform.localScale = Vector3.one * this.m_startScale;
+            transform.localScale = Vector3.one * m_startScale;
             yield return new WaitForSeconds(delay);
             r.enabled = true;
         }
         else
         {
-            base.transform.localScale = Vector3.one * this.m_startScale;
+            transform.localScale = Vector3.one * m_startScale;
             yield return new WaitForSeconds(delay);
             r.enabled = true;
         }
@@ -81,10 +81,10 @@ public class TweenShowCircle : TweenBase, ITweenEvent
 
     private void KillEffects()
     {
-        DOTween.Kill("Circle" + base.GetInstanceID());
-        DOTween.Kill("Circle1" + base.GetInstanceID());
-        DOTween.Kill("OverScale" + base.GetInstanceID());
-        DOTween.Kill("HideCircle" + base.GetInstanceID());
+        DOTween.Kill("Circle" + GetInstanceID());
+        DOTween.Kill("Circle1" + GetInstanceID());
+        DOTween.Kill("OverScale" + GetInstanceID());
+        DOTween.Kill("HideCircle" + GetInstanceID());
     }
 
     private void OverScaleAchieved()
@@ -92,7 +92,7 @@ public class TweenShowCircle : TweenBase, ITweenEvent
         if (deactivate)
         {
             KillEffects();
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 
@@ -110,16 +110,16 @@ public class TweenShowCircle : TweenBase, ITweenEvent
 
     public void OnPause()
     {
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         KillEffects();
-        this.PlayAnimFromBegin(0f);
+        PlayAnimFromBegin(0f);
     }
 
     public void OnRestart()
     {
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         KillEffects();
-        base.transform.localScale = Vector3.one * 0.01f;
-        this.PlayAnimFromBegin(this.show_delay);
+        transform.localScale = Vector3.one * 0.01f;
+        PlayAnimFromBegin(show_delay);
     }
 }

@@ -19,16 +19,16 @@ public class TweenShowCircleGameOver : MonoBehaviour
     {
         if (pulse)
         {
-            TweenSettingsExtensions.SetId<Tweener>(TweenSettingsExtensions.SetLoops<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(pulse_strength, pulse_strength, pulse_strength), pulse_speed), -1, LoopType.Yoyo), "Circle12" + base.GetInstanceID());
+            transform.DOScale(new Vector3(pulse_strength, pulse_strength, pulse_strength), pulse_speed).SetLoops(-1, LoopType.Yoyo).SetId("Circle12" + GetInstanceID());
         }
     }
 
     private void show_circle()
     {
-        Sequence sequence = TweenSettingsExtensions.OnComplete<Sequence>(DOTween.Sequence(), new TweenCallback(pulsing));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, Vector3.one * show_size, show_speed), Ease.OutCubic));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, Vector3.one * normal_size, show_speed * 1.2f), Ease.InOutCubic));
-        TweenSettingsExtensions.SetId<Sequence>(sequence, "CircleV" + base.GetInstanceID());
+        Sequence sequence = DOTween.Sequence().OnComplete(pulsing);
+        sequence.Append(transform.DOScale(Vector3.one * show_size, show_speed).SetEase(Ease.OutCubic));
+        sequence.Append(transform.DOScale(Vector3.one * normal_size, show_speed * 1.2f).SetEase(Ease.InOutCubic));
+        sequence.SetId("CircleV" + GetInstanceID());
     }
 
     private void OnEnable()
@@ -38,18 +38,18 @@ public class TweenShowCircleGameOver : MonoBehaviour
             m_ignoreEnable = false;
             return;
         }
-        this.pulsing();
+        pulsing();
     }
 
     private void OnDisable()
     {
-        DOTween.Kill("Circle12" + base.GetInstanceID());
-        DOTween.Kill("CircleV" + base.GetInstanceID());
+        DOTween.Kill("Circle12" + GetInstanceID());
+        DOTween.Kill("CircleV" + GetInstanceID());
     }
 
     private void Awake()
     {
-        base.transform.localScale = Vector3.one * this.m_startScale;
+        transform.localScale = Vector3.one * m_startScale;
         StartCoroutine(PlayAnimFromBegin(show_delay));
        
     }
@@ -57,6 +57,6 @@ public class TweenShowCircleGameOver : MonoBehaviour
     private IEnumerator PlayAnimFromBegin(float delay)
     {
         yield return new WaitForSeconds(delay);
-        this.show_circle();
+        show_circle();
     }
 }

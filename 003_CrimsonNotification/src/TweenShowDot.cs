@@ -17,36 +17,36 @@ public class TweenShowDot : TweenBase, ITweenEvent
     {
         if (pulse)
         {
-            TweenSettingsExtensions.SetId<Tweener>(TweenSettingsExtensions.SetLoops<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(pulse_strength, pulse_strength, pulse_strength), pulse_speed), -1, LoopType.Yoyo), "Circle1" + base.GetInstanceID());
+            transform.DOScale(new Vector3(pulse_strength, pulse_strength, pulse_strength), pulse_speed).SetLoops(-1, LoopType.Yoyo).SetId("Circle1" + GetInstanceID());
         }
     }
 
     private void show_circle(float delay)
     {
-        Sequence sequence = TweenSettingsExtensions.OnComplete<Sequence>(DOTween.Sequence(), new TweenCallback(pulsing));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(show_size, show_size, show_size), show_speed), Ease.OutCubic));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(normal_size, normal_size, normal_size), show_speed * 1.6f), Ease.InOutCubic));
-        TweenSettingsExtensions.Insert(sequence, 0f, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOColor(base.GetComponent<Renderer>().material, new Color(0.568f, 0.16f, 0.95f, 1f), show_speed * 2.6f), Ease.InOutCubic));
-        TweenSettingsExtensions.PrependInterval(sequence, delay);
-        TweenSettingsExtensions.SetId<Sequence>(sequence, "Circle" + base.GetInstanceID());
+        Sequence sequence = DOTween.Sequence().OnComplete(pulsing);
+        sequence.Append(transform.DOScale(new Vector3(show_size, show_size, show_size), show_speed).SetEase(Ease.OutCubic));
+        sequence.Append(transform.DOScale(new Vector3(normal_size, normal_size, normal_size), show_speed * 1.6f).SetEase(Ease.InOutCubic));
+        sequence.Insert(0f, GetComponent<Renderer>().material.DOColor(new Color(0.568f, 0.16f, 0.95f, 1f), show_speed * 2.6f).SetEase(Ease.InOutCubic));
+        sequence.PrependInterval(delay);
+        sequence.SetId("Circle" + GetInstanceID());
     }
 
     private void hide_circle(bool isStart)
     {
-        Sequence sequence = TweenSettingsExtensions.OnComplete<Sequence>(DOTween.Sequence(), new TweenCallback(OverScaleAchieved));
-        float num = Mathf.Min(base.transform.localScale.x + (show_size - normal_size) * 0.7f, show_size);
+        Sequence sequence = DOTween.Sequence().OnComplete(OverScaleAchieved);
+        float overScale = Mathf.Min(transform.localScale.x + (show_size - normal_size) * 0.7f, show_size);
         if (!isStart)
         {
-            TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(num, num, num), show_speed * 0.75f), Ease.OutCubic));
+            sequence.Append(transform.DOScale(new Vector3(overScale, overScale, overScale), show_speed * 0.75f).SetEase(Ease.OutCubic));
         }
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOScale(base.transform, new Vector3(targetOverScale, targetOverScale, targetOverScale), show_speed * 1.6f * 0.8f), Ease.InOutCubic));
-        TweenSettingsExtensions.Insert(sequence, 0f, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOColor(base.GetComponent<Renderer>().material, new Color(1f, 0.207f, 0.32f, 1f), show_speed * 2.6f), Ease.InOutCubic));
-        TweenSettingsExtensions.SetId<Sequence>(sequence, "HideCircle" + base.GetInstanceID());
+        sequence.Append(transform.DOScale(new Vector3(targetOverScale, targetOverScale, targetOverScale), show_speed * 1.6f * 0.8f).SetEase(Ease.InOutCubic));
+        sequence.Insert(0f, GetComponent<Renderer>().material.DOColor(new Color(1f, 0.207f, 0.32f, 1f), show_speed * 2.6f).SetEase(Ease.InOutCubic));
+        sequence.SetId("HideCircle" + GetInstanceID());
     }
 
     private void Start()
     {
-        base.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
+        transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
         show_circle(show_delay);
     }
 
@@ -58,17 +58,17 @@ public class TweenShowDot : TweenBase, ITweenEvent
 
     private void KillEffects()
     {
-        DOTween.Kill("Circle" + base.GetInstanceID());
-        DOTween.Kill("Circle1" + base.GetInstanceID());
-        DOTween.Kill("OverScale" + base.GetInstanceID());
-        DOTween.Kill("HideCircle" + base.GetInstanceID());
+        DOTween.Kill("Circle" + GetInstanceID());
+        DOTween.Kill("Circle1" + GetInstanceID());
+        DOTween.Kill("OverScale" + GetInstanceID());
+        DOTween.Kill("HideCircle" + GetInstanceID());
     }
 
     private void OverScaleAchieved()
     {
         if (deactivate)
         {
-            base.gameObject.SetActive(false);
+            gameObject.SetActive(false);
         }
     }
 
@@ -86,16 +86,16 @@ public class TweenShowDot : TweenBase, ITweenEvent
 
     public void OnPause()
     {
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         KillEffects();
         show_circle(0f);
     }
 
     public void OnRestart()
     {
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         KillEffects();
-        base.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
+        transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
         show_circle(show_delay);
     }
 }

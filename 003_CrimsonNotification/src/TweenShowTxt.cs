@@ -21,51 +21,51 @@ public class TweenShowTxt : TweenBase
         {
             if(m_parentLocalSpace)
             {
-                TweenSettingsExtensions.SetId<Tweener>(TweenSettingsExtensions.SetLoops<Tweener>(ShortcutExtensions.DOLocalMoveX(base.transform, move_x, floating_speed, false), -1, LoopType.Yoyo), "__V71" + base.GetInstanceID());
-                TweenSettingsExtensions.SetId<Tweener>(TweenSettingsExtensions.SetLoops<Tweener>(ShortcutExtensions.DOLocalMoveY(base.transform, move_y, floating_speed * 1.1f, false), -1, LoopType.Yoyo), "__V72" + base.GetInstanceID());
+                transform.DOLocalMoveX(move_x, floating_speed, false).SetLoops(-1, LoopType.Yoyo).SetId("FloatingX" + GetInstanceID());
+                transform.DOLocalMoveY(move_y, floating_speed * 1.1f, false).SetLoops(-1, LoopType.Yoyo).SetId("FloatingY" + GetInstanceID());
             }else
             {
-                TweenSettingsExtensions.SetId<Tweener>(TweenSettingsExtensions.SetLoops<Tweener>(ShortcutExtensions.DOMoveX(base.transform, move_x, floating_speed, false), -1, LoopType.Yoyo), "__V71" + base.GetInstanceID());
-                TweenSettingsExtensions.SetId<Tweener>(TweenSettingsExtensions.SetLoops<Tweener>(ShortcutExtensions.DOMoveY(base.transform, move_y, floating_speed * 1.1f, false), -1, LoopType.Yoyo), "__V72" + base.GetInstanceID());
+                transform.DOMoveX(move_x, floating_speed, false).SetLoops(-1, LoopType.Yoyo).SetId("FloatingX" + GetInstanceID());
+                transform.DOMoveY(move_y, floating_speed * 1.1f, false).SetLoops(-1, LoopType.Yoyo).SetId("FloatingY" + GetInstanceID());
             }            
         }
     }
 
     public void Show_txt()
     {
-        Sequence sequence = TweenSettingsExtensions.OnComplete<Sequence>(DOTween.Sequence(), new TweenCallback(floating));
+        Sequence sequence = DOTween.Sequence().OnComplete(floating);
         Vector3 pos = new Vector3(final_x, final_y, 0f);
 
         if(m_parentLocalSpace)
         {
-            TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalMove(base.transform, pos, show_speed, false), Ease.OutExpo));
+            sequence.Append(transform.DOLocalMove(pos, show_speed, false).SetEase(Ease.OutExpo));
         }else
         {
-            TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOMove(base.transform, pos, show_speed, false), Ease.OutExpo));
+            sequence.Append(transform.DOMove(pos, show_speed, false).SetEase(Ease.OutExpo));
         }
        
-        TweenSettingsExtensions.PrependInterval(sequence, show_delay);
-        TweenSettingsExtensions.SetId<Sequence>(sequence, "__V73" + base.GetInstanceID());
+        sequence.PrependInterval(show_delay);
+        sequence.SetId("ShowTxt" + GetInstanceID());
     }
 
     public override void Awake()
     {
 		base.Awake ();
-		startLocalPosition = base.transform.localPosition;
+		startLocalPosition = transform.localPosition;
     }
 
     public override void OnEnable()
     {
 		base.OnEnable ();
-		base.Invoke("Show_txt", 0.1f);
-		base.transform.localPosition = startLocalPosition;
+		Invoke("Show_txt", 0.1f);
+		transform.localPosition = startLocalPosition;
     }
 
     public override void OnDisable()
     {
         base.OnDisable();
-        DOTween.Kill("__V71" + base.GetInstanceID());
-        DOTween.Kill("__V72" + base.GetInstanceID());
-        DOTween.Kill("__V73" + base.GetInstanceID());
+        DOTween.Kill("FloatingX" + GetInstanceID());
+        DOTween.Kill("FloatingY" + GetInstanceID());
+        DOTween.Kill("ShowTxt" + GetInstanceID());
     }
 }

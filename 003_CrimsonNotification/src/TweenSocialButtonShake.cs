@@ -9,30 +9,30 @@ public class TweenSocialButtonShake : MonoBehaviour
 
     private void TweenAnimationOnce()
     {
-        Sequence sequence = TweenSettingsExtensions.OnComplete<Sequence>(DOTween.Sequence(), new TweenCallback(TweenAnimationLoop));
-        TweenSettingsExtensions.PrependInterval(sequence, start_delay);
+        Sequence sequence = DOTween.Sequence().OnComplete(TweenAnimationLoop);
+        sequence.PrependInterval(start_delay);
     }
 
     private void TweenAnimationLoop()
     {
-        Sequence sequence = TweenSettingsExtensions.SetId<Sequence>(TweenSettingsExtensions.SetLoops<Sequence>(DOTween.Sequence(), -1), this);
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, m_angle), motion_speed, RotateMode.Fast), Ease.Linear));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, -m_angle), motion_speed * 1.5f, RotateMode.FastBeyond360), Ease.Linear));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, m_angle), motion_speed, RotateMode.Fast), Ease.Linear));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, -m_angle), motion_speed, RotateMode.Fast), Ease.Linear));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, m_angle), motion_speed, RotateMode.Fast), Ease.Linear));
-        TweenSettingsExtensions.Append(sequence, TweenSettingsExtensions.SetEase<Tweener>(ShortcutExtensions.DOLocalRotate(base.transform, new Vector3(0f, 0f, 0f), motion_speed / 2f, RotateMode.Fast), Ease.Linear));
-        TweenSettingsExtensions.PrependInterval(sequence, 3f);
+        Sequence sequence = DOTween.Sequence().SetLoops(-1).SetId(this);
+        sequence.Append(transform.DOLocalRotate(new Vector3(0f, 0f, m_angle), motion_speed, RotateMode.Fast).SetEase(Ease.Linear));
+        sequence.Append(transform.DOLocalRotate(new Vector3(0f, 0f, -m_angle), motion_speed * 1.5f, RotateMode.FastBeyond360).SetEase(Ease.Linear));
+        sequence.Append(transform.DOLocalRotate(new Vector3(0f, 0f, m_angle), motion_speed, RotateMode.Fast).SetEase(Ease.Linear));
+        sequence.Append(transform.DOLocalRotate(new Vector3(0f, 0f, -m_angle), motion_speed, RotateMode.Fast).SetEase(Ease.Linear));
+        sequence.Append(transform.DOLocalRotate(new Vector3(0f, 0f, m_angle), motion_speed, RotateMode.Fast).SetEase(Ease.Linear));
+        sequence.Append(transform.DOLocalRotate(new Vector3(0f, 0f, 0f), motion_speed / 2f, RotateMode.Fast).SetEase(Ease.Linear));
+        sequence.PrependInterval(3f);
     }
 
     public void OnEnable()
     {
-        base.Invoke("TweenAnimationLoop", start_delay);
+        Invoke("TweenAnimationLoop", start_delay);
     }
 
     public void OnDisable()
     {
-        base.CancelInvoke("TweenAnimationLoop");
+        CancelInvoke("TweenAnimationLoop");
         DOTween.Kill(this);
     }
 }
