@@ -42,10 +42,8 @@ public class UrlCountryChecker : MonoBehaviour {
 			OnCountryLoaded(false);
 			return;
 		}
-		JSONNode xx = json["country_code"];
-		country = xx.Value;
-		var adtmp = countries.Contains ("ALL")||countries.Find(item => item == country) != null;
-		OnCountryLoaded(adtmp);
+		country = json["country_code"].Value;
+		OnCountryLoaded(countries.Contains ("ALL")||countries.Find(item => item == country) != null);
 	}
 
 	public void DoRequest()

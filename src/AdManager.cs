@@ -101,10 +101,10 @@ public class AdManager : Singleton<AdManager>
 			PlayerPrefs.SetString ("_lastQuitTime", DateTime.UtcNow.Ticks.ToString ());
 			m_adsInterface.ApplicationQuitRequest();
 		} else {
-			long temp2 = long.Parse (PlayerPrefs.GetString ("_lastQuitTime", "0"));
-			TimeSpan timeSpan3 = new TimeSpan (DateTime.UtcNow.Ticks - temp2);
+			long lastQuitTime = long.Parse (PlayerPrefs.GetString ("_lastQuitTime", "0"));
+			TimeSpan sinceLastQuit = new TimeSpan (DateTime.UtcNow.Ticks - lastQuitTime);
 
-			if (timeSpan3.TotalSeconds > 60 || m_showAlways) {
+			if (sinceLastQuit.TotalSeconds > 60 || m_showAlways) {
 				PlayerPrefs.SetString ("_lastQuitTime", DateTime.UtcNow.Ticks.ToString ());
 				m_adsInterface.ApplicationQuitRequest();
 			} else {
@@ -123,12 +123,12 @@ public class AdManager : Singleton<AdManager>
 
 	public bool IsTimeAllowShowFullAds()
 	{
-		long temp = long.Parse (PlayerPrefs.GetString ("_adsFreeTime", "0"));
-		long temp2 = long.Parse (PlayerPrefs.GetString ("_adsShownTime", "0"));
+		long adsFreeTime = long.Parse (PlayerPrefs.GetString ("_adsFreeTime", "0"));
+		long adsShownTime = long.Parse (PlayerPrefs.GetString ("_adsShownTime", "0"));
 
-		TimeSpan timeSpan1 = new TimeSpan (DateTime.UtcNow.Ticks - temp);
-		TimeSpan timeSpan2 = new TimeSpan (DateTime.UtcNow.Ticks - temp2);
-		return timeSpan1.TotalSeconds > TimeAfterGameInstalled && timeSpan2.TotalSeconds > TimeBetweenAds;
+		TimeSpan sinceAdsFree = new TimeSpan (DateTime.UtcNow.Ticks - adsFreeTime);
+		TimeSpan sinceAdsShown = new TimeSpan (DateTime.UtcNow.Ticks - adsShownTime);
+		return sinceAdsFree.TotalSeconds > TimeAfterGameInstalled && sinceAdsShown.TotalSeconds > TimeBetweenAds;
 	}
 
 	public void ShowInterstitial (bool force)
