@@ -507,9 +507,7 @@ public class GameManager : SingletonPerScene<GameManager> {
     IEnumerator ShowGameOverScreen (E_GameState fromGameState) {
         yield return new WaitForSeconds (0.2f);
 
-        AsyncOperation asyncOp = null;
-
-        asyncOp = SceneManager.LoadSceneAsync("GameOverRank", LoadSceneMode.Additive);
+        AsyncOperation asyncOp = SceneManager.LoadSceneAsync("GameOverRank", LoadSceneMode.Additive);
         asyncOp.allowSceneActivation = false;
 
         yield return new WaitForSeconds (fromGameState == E_GameState.Resurrect ? 1.0f : 1.9f);

@@ -113,8 +113,7 @@ public class PlayFabManager : MonoBehaviour
     private void OnGetContentDownloadURLSuccess(GetContentDownloadUrlResult result)
     {
         Debug.Log(string.Format("Endpoint URL Recieved: {0}", result.URL));
-        GetContentDownloadUrlRequest request = new GetContentDownloadUrlRequest();
-        request = (GetContentDownloadUrlRequest)result.Request;
+        GetContentDownloadUrlRequest request = (GetContentDownloadUrlRequest)result.Request;
         GetFile(result.URL, request.Key);
     }
 

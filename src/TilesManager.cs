@@ -382,7 +382,7 @@ public class TilesManager : TilesUnlocker
 				float prob = UnityEngine.Random.value;
 				var possible = new List<TileMap> ();
 				var remaining = new List<TileMap> ();
-				float probMax = 00f;
+				float probMax = 0f;
 					
 				// Candidates run from the last entry of m_allTiles to the first. Any tile sharing
 				// the top tile's base id is skipped, mirrored or not, so a segment never follows

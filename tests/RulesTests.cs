@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Rules that the jobs rest on and that need no scene.</summary>
+    /// <summary>Rules of the game that need no scene.</summary>
     public class RulesTests : TestEngine
     {
         [Fact]
